@@ -19,12 +19,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Storage;
-using KiloWatt.Input;
 using KiloWatt.Animation;
 using KiloWatt.Animation.Graphics;
 using KiloWatt.Animation.Animation;
-using KiloWatt.Animation.Effects;
-using KiloWatt.Animation.Resources;
 
 
 namespace DraroRia

@@ -334,7 +334,7 @@ namespace DraroRia
         /// <summary>
         /// Out-of-range indices return null instead of throwing, so callers must check for null.
         /// </summary>
-        public static Animation.IBlendedAnimation GetBlended(int ix, Animation.IBlendedAnimation[] blendedL_)
+        public static IBlendedAnimation GetBlended(int ix, IBlendedAnimation[] blendedL_)
         {
             if (ix >= 0 && ix < blendedL_.Length)
             {

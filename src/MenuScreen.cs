@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using System.Collections.Generic;
-using KiloWatt.XNA;
 using Microsoft.Xna.Framework.Input;
 
 namespace DraroRia

@@ -9,8 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using KiloWatt.Animation;
 using KiloWatt.Animation.Animation;
 using KiloWatt.Animation.Graphics;
-using KiloWatt.Animation.Audio;
-using KiloWatt.XmlInput;
 
 namespace DraroRia
 {

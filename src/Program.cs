@@ -13,6 +13,7 @@ namespace DraroRia
         {
             using (Game1 game = new Game1())
             {
+                VirtualGamePad.Register(game);
                 game.Run();
             }
         }

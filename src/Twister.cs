@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using KiloWatt.Animation.Graphics;
 using KiloWatt.Animation;
-using PersonalScreen;
 
 namespace DraroRia
 {

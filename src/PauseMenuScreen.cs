@@ -1,0 +1,26 @@
+/*
+ * Opened by Start in play: resume, or save and load the game.
+ */
+namespace DraroRia.Screens
+{
+    class PauseMenuScreen : MenuScreen
+    {
+        public PauseMenuScreen()
+            : base("Paused")
+        {
+            IsPopup = true;
+
+            MenuEntry resumeGameMenuEntry = new MenuEntry("Resume Game");
+            MenuEntry saveGameMenuEntry = new MenuEntry("Save Game");
+            MenuEntry loadGameMenuEntry = new MenuEntry("Load Game");
+
+            resumeGameMenuEntry.Selected += OnCancel;
+            saveGameMenuEntry.Selected += (sender, e) => ScreenManager.AddScreen(new SaveGameMenuScreen(), ControllingPlayer);
+            loadGameMenuEntry.Selected += (sender, e) => ScreenManager.AddScreen(new LoadGameMenuScreen(), ControllingPlayer);
+
+            MenuEntries.Add(resumeGameMenuEntry);
+            MenuEntries.Add(saveGameMenuEntry);
+            MenuEntries.Add(loadGameMenuEntry);
+        }
+    }
+}

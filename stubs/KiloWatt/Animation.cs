@@ -1,0 +1,160 @@
+/*
+ * Stand-in for the KiloWatt animation library's clips (outside code, not to be had). A clip keeps
+ * its name and length; AnimationInstance plays it in real time, AnimationBlender advances the clips
+ * a model is playing and moves from one to the next.
+ */
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace KiloWatt.Animation.Animation
+{
+    /// <summary>
+    /// One clip: its name and its length in seconds.
+    /// </summary>
+    public class Animation
+    {
+        public string Name { get; set; }
+
+        public float Duration { get; set; }
+    }
+
+    /// <summary>
+    /// The clips of a model, in the order of its file; a model's Tag holds it as "AnimationSet".
+    /// </summary>
+    public class AnimationSet
+    {
+        public List<Animation> Clips { get; } = new List<Animation>();
+
+        public int NumAnimations
+        {
+            get { return Clips.Count; }
+        }
+
+        public IEnumerable<Animation> Animations
+        {
+            get { return Clips; }
+        }
+    }
+
+    public delegate void AnimationInstanceNotify(AnimationInstance sender);
+
+    public interface IAnimationInstance
+    {
+        void Advance(float seconds);
+    }
+
+    public interface IBlendedAnimation
+    {
+        void Advance(float seconds);
+    }
+
+    /// <summary>
+    /// A clip being played. Time stays within 0..Duration: it wraps when it runs past the end, and
+    /// EndReached fires at each wrap.
+    /// </summary>
+    public class AnimationInstance : IAnimationInstance
+    {
+        readonly Animation animation;
+        float time;
+
+        public event AnimationInstanceNotify EndReached;
+
+        public AnimationInstance(Animation animation)
+        {
+            this.animation = animation;
+            Speed = 1;
+        }
+
+        public float Speed { get; set; }
+
+        public float Duration
+        {
+            get { return animation.Duration; }
+        }
+
+        public float LastFrameTime
+        {
+            get { return animation.Duration; }
+        }
+
+        public float Time
+        {
+            get { return time; }
+            set { time = Duration > 0 && value > Duration ? value % Duration : Math.Max(value, 0); }
+        }
+
+        public void Advance(float seconds)
+        {
+            time += seconds * Speed;
+            if (Duration > 0 && time > Duration)
+            {
+                time %= Duration;
+                if (EndReached != null)
+                    EndReached(this);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Plays one clip, or blends from one clip to another over a transition time: both advance
+    /// until the transition is over, then only the new one does.
+    /// </summary>
+    public class AnimationBlender
+    {
+        IBlendedAnimation from;
+        IBlendedAnimation to;
+        float transitionLeft;
+
+        public AnimationBlender(Model model, string name)
+        {
+        }
+
+        class BlendedAnimation : IBlendedAnimation
+        {
+            readonly IAnimationInstance instance;
+
+            public BlendedAnimation(IAnimationInstance instance)
+            {
+                this.instance = instance;
+            }
+
+            public void Advance(float seconds)
+            {
+                instance.Advance(seconds);
+            }
+        }
+
+        public static IBlendedAnimation CreateBlendedAnimation(IAnimationInstance instance)
+        {
+            return new BlendedAnimation(instance);
+        }
+
+        public void TransitionAnimations(IBlendedAnimation from, IBlendedAnimation to, float seconds)
+        {
+            this.from = from;
+            this.to = to;
+            transitionLeft = seconds;
+        }
+
+        public void Reset()
+        {
+            from = null;
+            to = null;
+            transitionLeft = 0;
+        }
+
+        public void Advance(float seconds)
+        {
+            if (from != null && transitionLeft > 0)
+            {
+                from.Advance(seconds);
+                transitionLeft -= seconds;
+            }
+            if (to != null)
+            {
+                to.Advance(seconds);
+            }
+        }
+    }
+}
