@@ -16,6 +16,7 @@ namespace DraroRia
         const string Sdl = "libSDL2-2.0.so.0";
 
         [DllImport(Sdl)] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+        [DllImport(Sdl)] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
         [DllImport(Sdl)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
         [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
@@ -37,6 +38,7 @@ namespace DraroRia
             { Keys.T, Buttons.DPadUp }, { Keys.G, Buttons.DPadDown }, { Keys.F, Buttons.DPadLeft }, { Keys.H, Buttons.DPadRight }
         };
 
+        readonly int deviceIndex;
         readonly IntPtr joystick;
         readonly HashSet<Buttons> held = new HashSet<Buttons>();
         Vector2 heldLeft, heldRight;
@@ -45,7 +47,8 @@ namespace DraroRia
         public VirtualGamePad(Game game)
             : base(game)
         {
-            joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 1));
+            deviceIndex = SDL_JoystickAttachVirtual(1, 6, 15, 1);
+            joystick = SDL_JoystickOpen(deviceIndex);
         }
 
         public static VirtualGamePad Register(Game game)
@@ -101,6 +104,12 @@ namespace DraroRia
             SetAxis(3, -right.Y);
             SetAxis(4, Math.Max(heldLeftTrigger, k.IsKeyDown(Keys.Q) ? 1 : 0));
             SetAxis(5, Math.Max(heldRightTrigger, k.IsKeyDown(Keys.E) ? 1 : 0));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            SDL_JoystickDetachVirtual(deviceIndex);
+            base.Dispose(disposing);
         }
 
         static Vector2 Direction(KeyboardState k, Keys left, Keys right, Keys down, Keys up)
