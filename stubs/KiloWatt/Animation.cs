@@ -5,6 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace KiloWatt.Animation.Animation
@@ -24,16 +25,12 @@ namespace KiloWatt.Animation.Animation
     /// </summary>
     public class AnimationSet
     {
-        public List<Animation> Clips { get; } = new List<Animation>();
+        public List<Animation> Animations { get; } = new List<Animation>();
 
+        [ContentSerializerIgnore]
         public int NumAnimations
         {
-            get { return Clips.Count; }
-        }
-
-        public IEnumerable<Animation> Animations
-        {
-            get { return Clips; }
+            get { return Animations.Count; }
         }
     }
 
