@@ -10,6 +10,8 @@ namespace DraroRia.Screens
 {
     class GameplayScreen : GameScreen
     {
+        bool drawn;
+
         public override void LoadContent()
         {
             if (GlobalVariables.bGameDisposed)
@@ -32,10 +34,18 @@ namespace DraroRia.Screens
         {
             base.Update(gameTime, otherScreenHasFocus, false);
 
-            if (IsActive)
+            // A cut scene reads its skip button when it is drawn, so while one plays the input
+            // moves on once a drawn frame and no press falls between two draws.
+            if (IsActive && (drawn || Game1.Instance.gameStatus != Game1.GameStatus.CUTSCENE))
             {
+                drawn = false;
                 Game1.Instance.updateGame(gameTime);
             }
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            drawn = true;
         }
 
         public override void HandleInput(InputState input)

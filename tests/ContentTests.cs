@@ -34,6 +34,7 @@ namespace DraroRia.Tests
                 }
                 var player = (AnimationSet)((Dictionary<string, object>)game.GamePlayer.loadedModel_.Model.Tag)["AnimationSet"];
                 Assert.Equal(7, player.NumAnimations);
+                Assert.All(player.Animations, clip => Assert.True(clip.Duration > 0));
                 Assert.True(game.waypoints.WayPointsList.Count >= 2);
                 Assert.True(game.car_waypoints.WayPointsList.Count >= 2);
             }
