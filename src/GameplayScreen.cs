@@ -10,10 +10,13 @@ namespace DraroRia.Screens
 {
     class GameplayScreen : GameScreen
     {
-        bool drawn;
+        bool drawn = true;
 
         public override void LoadContent()
         {
+            // Play reads the pads from here on, not as a screen that closed earlier left them.
+            GameUtils.inputG.Update();
+
             if (GlobalVariables.bGameDisposed)
             {
                 Game1.Instance.LoadGame1Content();

@@ -11,6 +11,10 @@ namespace DraroRia
         public MainMenuScreen()
             : base("Main Menu")
         {
+            // Also where the last cut scene hands back to the menus.
+            if (Game1.Instance != null)
+                Game1.Instance.gameStatus = Game1.GameStatus.MENU;
+
             MenuEntry newGameMenuEntry = new MenuEntry("New Game");
             MenuEntry loadGameMenuEntry = new MenuEntry("Load Game");
             MenuEntry optionsMenuEntry = new MenuEntry("Options");

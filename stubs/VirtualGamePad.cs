@@ -102,8 +102,9 @@ namespace DraroRia
             SetAxis(1, -left.Y);
             SetAxis(2, right.X);
             SetAxis(3, -right.Y);
-            SetAxis(4, Math.Max(heldLeftTrigger, k.IsKeyDown(Keys.Q) ? 1 : 0));
-            SetAxis(5, Math.Max(heldRightTrigger, k.IsKeyDown(Keys.E) ? 1 : 0));
+            // A trigger's whole travel spans the axis, released at its lowest.
+            SetAxis(4, Math.Max(heldLeftTrigger, k.IsKeyDown(Keys.Q) ? 1 : 0) * 2 - 1);
+            SetAxis(5, Math.Max(heldRightTrigger, k.IsKeyDown(Keys.E) ? 1 : 0) * 2 - 1);
         }
 
         protected override void Dispose(bool disposing)
@@ -119,7 +120,7 @@ namespace DraroRia
 
         void SetAxis(int axis, float value)
         {
-            SDL_JoystickSetVirtualAxis(joystick, axis, (short)(MathHelper.Clamp(value, -1, 1) * short.MaxValue));
+            SDL_JoystickSetVirtualAxis(joystick, axis, (short)Math.Round(MathHelper.Clamp(value, -1, 1) * 32767.5f - 0.5f));
         }
     }
 }

@@ -1,13 +1,14 @@
 /*
- * Runs a real Game1 with the game pad stand-in as Program does, and plays a test script inside its
- * loop. MonoGame cannot Run a second game in one process, so the loop is driven here: SDL's events
- * are pumped as the platform's own loop does, then one frame runs. A script yields a number of frames to wait, or another script to play first.
- * An exception in the script ends the game and is thrown from Run; so is a script that does not
- * end within its frame budget.
+ * Runs a real Game1 with the game pad stand-in as Program does, and plays a test script between
+ * its frames. MonoGame cannot Run a second game in one process, so the loop is driven here: SDL's
+ * events are pumped as the platform's own loop does, then one frame runs. A script yields a number
+ * of frames to wait, or another script to play first. An exception in the script ends the game and
+ * is thrown from Run; so is a script that does not end within its frame budget.
  */
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using Microsoft.Xna.Framework;
@@ -20,84 +21,84 @@ namespace DraroRia.Tests
 {
     public static class GameRunner
     {
-        class ScriptComponent : GameComponent
-        {
-            readonly Stack<IEnumerator> scripts = new Stack<IEnumerator>();
-            int wait;
-            int frames;
-
-            public Exception Error;
-
-            public ScriptComponent(Game game, IEnumerable script)
-                : base(game)
-            {
-                scripts.Push(script.GetEnumerator());
-            }
-
-            public override void Update(GameTime gameTime)
-            {
-                if (++frames > 20000)
-                {
-                    Error = new TimeoutException("the script did not end");
-                    Game.Exit();
-                    return;
-                }
-                if (wait-- > 0)
-                    return;
-                try
-                {
-                    while (scripts.Count > 0)
-                    {
-                        if (!scripts.Peek().MoveNext())
-                        {
-                            scripts.Pop();
-                            continue;
-                        }
-                        object step = scripts.Peek().Current;
-                        if (step is IEnumerable sub)
-                        {
-                            scripts.Push(sub.GetEnumerator());
-                            continue;
-                        }
-                        wait = (int)step;
-                        return;
-                    }
-                }
-                catch (Exception e)
-                {
-                    Error = e;
-                }
-                Game.Exit();
-            }
-        }
+        static Dictionary<FieldInfo, object> initialStatics;
 
         /// <summary>
-        /// Starts a fresh game, as the console would after boot: nobody signed in.
+        /// Starts a fresh game, as a new process would: the game's static state as it starts, and
+        /// nobody signed in.
         /// </summary>
         public static void Run(Func<Game1, VirtualGamePad, IEnumerable> script)
         {
+            if (initialStatics == null)
+            {
+                initialStatics = typeof(Game1).Assembly.GetTypes()
+                    .Where(t => !t.IsGenericTypeDefinition)
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                    .ToDictionary(f => f, f => f.GetValue(null));
+            }
+            foreach (var pair in initialStatics)
+                pair.Key.SetValue(null, pair.Value is Array array ? array.Clone() : pair.Value);
             object gamers = Gamer.SignedInGamers.GetType().GetField("gamers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Gamer.SignedInGamers);
             Array.Clear((Array)gamers);
 
-            ScriptComponent driver;
+            Exception error = null;
             using (Game1 game = new Game1())
             {
                 VirtualGamePad pad = VirtualGamePad.Register(game);
-                driver = new ScriptComponent(game, script(game, pad));
-                game.Components.Add(driver);
+                var scripts = new Stack<IEnumerator>();
+                scripts.Push(script(game, pad).GetEnumerator());
+                int wait = 0;
 
                 const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
                 object platform = typeof(Game).GetField("Platform", hidden).GetValue(game);
                 MethodInfo pumpEvents = platform.GetType().GetMethod("SdlRunLoop", hidden);
                 FieldInfo isExiting = platform.GetType().GetField("_isExiting", hidden);
-                while ((int)isExiting.GetValue(platform) == 0)
+                for (int frame = 0; (int)isExiting.GetValue(platform) == 0; frame++)
                 {
                     pumpEvents.Invoke(platform, null);
                     game.RunOneFrame();
+                    if (wait-- > 0)
+                        continue;
+                    try
+                    {
+                        if (frame > 5000)
+                            throw new TimeoutException("the script did not end");
+                        wait = Step(scripts);
+                    }
+                    catch (Exception e)
+                    {
+                        error = e;
+                    }
+                    if (wait < 0 || error != null)
+                        game.Exit();
                 }
             }
-            if (driver.Error != null)
-                ExceptionDispatchInfo.Capture(driver.Error).Throw();
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        /// <summary>
+        /// Plays the scripts on to their next wait; -1 when they have ended.
+        /// </summary>
+        static int Step(Stack<IEnumerator> scripts)
+        {
+            while (scripts.Count > 0)
+            {
+                if (!scripts.Peek().MoveNext())
+                {
+                    scripts.Pop();
+                    continue;
+                }
+                object step = scripts.Peek().Current;
+                if (step is IEnumerable sub)
+                {
+                    scripts.Push(sub.GetEnumerator());
+                    continue;
+                }
+                return (int)step;
+            }
+            return -1;
         }
 
         /// <summary>
@@ -115,6 +116,19 @@ namespace DraroRia.Tests
         {
             foreach (Buttons b in buttons)
                 yield return Press(pad, b);
+        }
+
+        /// <summary>
+        /// From the start menu: signs in, opens the main menu, starts a new game and skips the
+        /// intro with A, as a player does.
+        /// </summary>
+        public static IEnumerable StartNewGame(VirtualGamePad pad)
+        {
+            yield return 30;
+            yield return Press(pad, Buttons.Start, Buttons.Start, Buttons.A);
+            yield return 60;
+            yield return Press(pad, Buttons.A);
+            yield return 10;
         }
 
         public static GameScreen Top(Game1 game)
