@@ -1,0 +1,176 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using static DraroRia.Tests.GameRunner;
+
+namespace DraroRia.Tests
+{
+    public class MissionTests
+    {
+        /// <summary>
+        /// A new game whose five basic hints are behind the player, as a loaded save has them.
+        /// </summary>
+        static IEnumerable PlayAfterTutorial(VirtualGamePad pad)
+        {
+            yield return StartNewGame(pad);
+            Tutorials.bMoveTutorialDone = Tutorials.bKickTutorialDone = Tutorials.bMapTutorialDone = true;
+            Tutorials.bPauseTutorialDone = Tutorials.bControlsTutorialDone = true;
+            Tutorials.bMoveTutorialDoing = Tutorials.bKickTutorialDoing = false;
+            Tutorials.bInteractionTutorialDone = Tutorials.bKameTutorialDone = Tutorials.bTargetTutorialDone = true;
+            Tutorials.bHitTutorialDone = Tutorials.bFlyTutorialDone = true;
+            Game1.Instance.missionHUD.messageTimer = 0;
+            yield return 2;
+        }
+
+        static void Teleport(Game1 game, Vector3 position)
+        {
+            Matrix m = game.GamePlayer.loadedModel_.Transform;
+            m.Translation = new Vector3(position.X, 0, position.Z);
+            game.GamePlayer.loadedModel_.Transform = m;
+        }
+
+        /// <summary>
+        /// Offers a mission of a kind as a person does and accepts it with A.
+        /// </summary>
+        static IEnumerable Accept(Game1 game, VirtualGamePad pad, int kind, bool evil)
+        {
+            game.mission.generate(false, evil, "Tester", kind);
+            game.bEvil = evil;
+            game.gameStatus = Game1.GameStatus.MESSAGE;
+            game.missionHUD.bVisible = true;
+            yield return Press(pad, Buttons.A);
+            Assert.True(game.mission.bActive);
+            Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);
+        }
+
+        static IEnumerable WaitFor(Func<bool> done, int frames = 600)
+        {
+            for (int i = 0; i < frames && !done(); i++)
+                yield return 0;
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void PeopleWalkTheirLoopAndCarsDriveTheirs()
+        {
+            Run((game, pad) => Script(game, pad));
+
+            IEnumerable Script(Game1 game, VirtualGamePad pad)
+            {
+                yield return PlayAfterTutorial(pad);
+                Vector3[] people = game.newNpcList.Select(n => n.NPC_loadedModel_.Transform.Translation).ToArray();
+                Vector3[] cars = game.newCarList.Select(c => c.CAR_loadedModel_.Transform.Translation).ToArray();
+                yield return 120;
+                Assert.True(game.newNpcList.Where((n, i) => n.NPC_loadedModel_.Transform.Translation != people[i]).Count() > 3);
+                Assert.True(game.newCarList.Where((c, i) => c.CAR_loadedModel_.Transform.Translation != cars[i]).Count() > 3);
+            }
+        }
+
+        [Fact]
+        public void StandingByAPersonOffersAMissionThatAAcceptsAndBRefuses()
+        {
+            Run((game, pad) => Script(game, pad));
+
+            IEnumerable Script(Game1 game, VirtualGamePad pad)
+            {
+                yield return PlayAfterTutorial(pad);
+                for (int i = 0; i < 300 && !game.bInteractionActive; i++)
+                {
+                    Teleport(game, game.newNpcList[0].NPC_loadedModel_.Transform.Translation + new Vector3(0.5f, 0, 0));
+                    yield return 0;
+                }
+                Assert.True(game.bInteractionActive);
+
+                yield return Press(pad, Buttons.A);
+                Assert.Equal(Game1.GameStatus.MESSAGE, game.gameStatus);
+                Assert.NotEqual("", game.mission.MissionString);
+                yield return Press(pad, Buttons.B);
+                Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);
+                Assert.False(game.mission.bActive);
+
+                game.missionHUD.messageTimer = 0;
+                yield return WaitFor(() => game.bInteractionActive);
+                yield return Press(pad, Buttons.A, Buttons.A);
+                Assert.True(game.mission.bActive);
+                Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);
+            }
+        }
+
+        [Fact]
+        public void EveryKindOfMissionRunsToItsEndAndIsScored()
+        {
+            Run((game, pad) => Script(game, pad));
+
+            IEnumerable Script(Game1 game, VirtualGamePad pad)
+            {
+                yield return PlayAfterTutorial(pad);
+                for (int kind = 0; kind < 8; kind++)
+                {
+                    game.mission.experiencePoint = 0;
+                    Vector3 start = game.GamePlayer.loadedModel_.Transform.Translation;
+                    yield return Accept(game, pad, kind, kind == 7);
+                    if (kind == 7)
+                        Assert.True(GlobalVariables.bAlluvion && game.water.Position.Y > 0);
+
+                    switch (kind)
+                    {
+                        case 1:
+                            // The person follows to the shop.
+                            game.mission.npcId = 0;
+                            Teleport(game, game.mission.missionPoints[0]);
+                            game.newNpcList[0].NPC_loadedModel_.Transform = Matrix.CreateTranslation(game.mission.missionPoints[0] + new Vector3(2, 0, 0));
+                            break;
+                        case 2:
+                            // The thief runs; after its head start the player catches it.
+                            yield return WaitFor(() => !GlobalVariables.bPlayerStopped);
+                            Teleport(game, game.newEnyList[0].ENY_loadedModel_.Transform.Translation + new Vector3(1, 0, 0));
+                            break;
+                        case 3:
+                            // Every bomb in its time.
+                            for (int bomb = 0; bomb < 20 && game.mission.bActive; bomb++)
+                            {
+                                Teleport(game, game.mission.missionStartPoint);
+                                yield return 3;
+                            }
+                            break;
+                        case 4:
+                        case 6:
+                            Teleport(game, game.mission.missionPoints[0]);
+                            yield return 3;
+                            Assert.Equal(5 + game.mission.level, game.newEnyList.Count(e => e.bAlive));
+                            foreach (ENY enemy in game.newEnyList)
+                                enemy.ENY_dead();
+                            break;
+                        case 5:
+                            // The person to kill waits at the place; the energy shot, fired toward
+                            // it from two steps away, kills it.
+                            Teleport(game, game.mission.missionPoints[0] + game.GamePlayer.loadedModel_.Transform.Forward * 0.5f);
+                            yield return 3;
+                            Teleport(game, game.mission.missionPoints[0] + game.GamePlayer.loadedModel_.Transform.Forward * 2);
+                            yield return WaitFor(() => game.GamePlayer.blendTime == 0 && !game.GamePlayer.bHit);
+                            yield return Press(pad, Buttons.A);
+                            break;
+                        default:
+                            foreach (Vector3 point in game.mission.missionPoints.ToArray())
+                            {
+                                Teleport(game, point);
+                                yield return 3;
+                            }
+                            if (kind == 0 || kind == 7)
+                                Teleport(game, game.mission.missionStartPoint);
+                            break;
+                    }
+                    yield return WaitFor(() => !game.mission.bActive, 900);
+                    Assert.True(game.mission.experiencePoint > 0, "kind " + kind + " scored " + game.mission.experiencePoint);
+                    Assert.False(GlobalVariables.bAlluvion);
+                    game.missionHUD.messageTimer = 0;
+                    yield return 2;
+                }
+            }
+        }
+    }
+}
