@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -14,7 +15,7 @@ namespace DraroRia.Tests
         /// <summary>
         /// A new game whose five basic hints are behind the player, as a loaded save has them.
         /// </summary>
-        static IEnumerable PlayAfterTutorial(VirtualGamePad pad)
+        internal static IEnumerable PlayAfterTutorial(VirtualGamePad pad)
         {
             yield return StartNewGame(pad);
             Tutorials.bMoveTutorialDone = Tutorials.bKickTutorialDone = Tutorials.bMapTutorialDone = true;
@@ -26,7 +27,7 @@ namespace DraroRia.Tests
             yield return 2;
         }
 
-        static void Teleport(Game1 game, Vector3 position)
+        internal static void Teleport(Game1 game, Vector3 position)
         {
             Matrix m = game.GamePlayer.loadedModel_.Transform;
             m.Translation = new Vector3(position.X, 0, position.Z);
@@ -47,11 +48,11 @@ namespace DraroRia.Tests
             Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);
         }
 
-        static IEnumerable WaitFor(Func<bool> done, int frames = 600)
+        internal static IEnumerable WaitFor(Func<bool> done, int frames = 600, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
             for (int i = 0; i < frames && !done(); i++)
                 yield return 0;
-            Assert.True(done());
+            Assert.True(done(), "waited in vain at " + System.IO.Path.GetFileName(file) + ":" + line);
         }
 
         [Fact]
