@@ -60,6 +60,9 @@ namespace DraroRia
             // SetMenuEntryText runs again.
             SetMenuEntryText();
 
+            // A selector that this started has returned by now: list the slots.
+            LoadGameMenuEntrySelected(this, null);
+
             // Added after the ten slots, so Back appears last, and it closes the screen through
             // OnCancel.
             MenuEntry Back = new MenuEntry("Back");

@@ -1,6 +1,8 @@
 /*
  * Opened by Start in play: resume, or save and load the game.
  */
+using Microsoft.Xna.Framework;
+
 namespace DraroRia.Screens
 {
     class PauseMenuScreen : MenuScreen
@@ -21,6 +23,15 @@ namespace DraroRia.Screens
             MenuEntries.Add(resumeGameMenuEntry);
             MenuEntries.Add(saveGameMenuEntry);
             MenuEntries.Add(loadGameMenuEntry);
+        }
+
+        /// <summary>
+        /// Play is paused, but a save or load chosen here goes on.
+        /// </summary>
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        {
+            base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+            Game1.Instance.saveGame.update(gameTime);
         }
     }
 }

@@ -52,6 +52,9 @@ namespace DraroRia
             // is open they keep empty text until a device is chosen.
             SetMenuEntryText();
 
+            // A selector that this started has returned by now: list the slots.
+            LoadGameMenuEntrySelected(this, null);
+
             // Create our menu entries.
             MenuEntry ResumeGameMenuEntry = new MenuEntry("Back");
   
