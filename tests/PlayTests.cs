@@ -178,7 +178,11 @@ namespace DraroRia.Tests
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
                 yield return StartNewGame(pad);
-                Assert.NotNull(game.bloom.sceneRenderTarget);
+                // The bloom stand-in has put the scene, sky above ground, on the screen.
+                var screen = new Color[game.GraphicsDevice.PresentationParameters.BackBufferWidth * game.GraphicsDevice.PresentationParameters.BackBufferHeight];
+                game.GraphicsDevice.GetBackBufferData(screen);
+                Color sky = screen[screen.Length / 8], ground = screen[screen.Length * 7 / 8];
+                Assert.True(sky.B > sky.R + 30 && ground.B < ground.R + 10, "sky " + sky + ", ground " + ground);
                 Vector3 light = game.AmbientLight, direction = game.lightDirection;
                 yield return 60;
                 Assert.True(game.AmbientLight.X < light.X && game.lightDirection.X > direction.X);
