@@ -71,6 +71,16 @@ namespace DraroRia.Tests
             }
         }
 
+        static IEnumerable StandByAPerson(Game1 game)
+        {
+            for (int i = 0; i < 300 && !game.bInteractionActive; i++)
+            {
+                Teleport(game, game.newNpcList[0].NPC_loadedModel_.Transform.Translation + new Vector3(0.5f, 0, 0));
+                yield return 0;
+            }
+            Assert.True(game.bInteractionActive);
+        }
+
         [Fact]
         public void StandingByAPersonOffersAMissionThatAAcceptsAndBRefuses()
         {
@@ -79,12 +89,7 @@ namespace DraroRia.Tests
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
                 yield return PlayAfterTutorial(pad);
-                for (int i = 0; i < 300 && !game.bInteractionActive; i++)
-                {
-                    Teleport(game, game.newNpcList[0].NPC_loadedModel_.Transform.Translation + new Vector3(0.5f, 0, 0));
-                    yield return 0;
-                }
-                Assert.True(game.bInteractionActive);
+                yield return StandByAPerson(game);
 
                 yield return Press(pad, Buttons.A);
                 Assert.Equal(Game1.GameStatus.MESSAGE, game.gameStatus);
@@ -94,7 +99,7 @@ namespace DraroRia.Tests
                 Assert.False(game.mission.bActive);
 
                 game.missionHUD.messageTimer = 0;
-                yield return WaitFor(() => game.bInteractionActive);
+                yield return StandByAPerson(game);
                 yield return Press(pad, Buttons.A, Buttons.A);
                 Assert.True(game.mission.bActive);
                 Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);
@@ -112,7 +117,9 @@ namespace DraroRia.Tests
                 for (int kind = 0; kind < 8; kind++)
                 {
                     game.mission.experiencePoint = 0;
-                    Vector3 start = game.GamePlayer.loadedModel_.Transform.Translation;
+                    // On the sidewalk, where no target point lies, so no mission is done at once.
+                    Teleport(game, new Vector3(8, 0, -30));
+                    yield return 2;
                     yield return Accept(game, pad, kind, kind == 7);
                     if (kind == 7)
                         Assert.True(GlobalVariables.bAlluvion && game.water.Position.Y > 0);

@@ -202,13 +202,12 @@ namespace DraroRia.Tests
 
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
-                yield return 30;
-                Assert.Equal(SoundState.Playing, GameSound.soundMenuInstance.State);
+                // A track that ends is started again on the next frame: look over a few frames.
+                yield return MissionTests.WaitFor(() => GameSound.soundMenuInstance.State == SoundState.Playing, 60);
                 yield return StartNewGame(pad);
-                yield return 5;
-                Assert.NotEqual(SoundState.Playing, GameSound.soundMenuInstance.State);
-                Assert.Contains(SoundState.Playing, new[] { GameSound.soundMusicInstance1, GameSound.soundMusicInstance2, GameSound.soundMusicInstance3 }.Select(s => s.State));
-                Assert.Equal(SoundState.Playing, GameSound.soundAmbientInstance.State);
+                yield return MissionTests.WaitFor(() => GameSound.soundMenuInstance.State != SoundState.Playing
+                    && GameSound.soundAmbientInstance.State == SoundState.Playing
+                    && new[] { GameSound.soundMusicInstance1, GameSound.soundMusicInstance2, GameSound.soundMusicInstance3 }.Any(s => s.State == SoundState.Playing), 60);
 
                 GlobalVariables.bMusicOn = false;
                 yield return 2;
