@@ -43,6 +43,8 @@ namespace DraroRia.Tests
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
                 yield return PlayAfterTutorial(pad);
+                // Off the origin, where enemies take the player for no target.
+                Teleport(game, new Vector3(2, 0, 2));
                 yield return StartStreetFight(game);
                 Assert.Equal(5 + game.mission.level, game.newEnyList.Count(e => e.bAlive));
                 foreach (ENY other in game.newEnyList.Skip(1))
@@ -68,17 +70,10 @@ namespace DraroRia.Tests
                 Assert.True(game.GamePlayer.currentTargetIndex >= 0 && game.newEnyList[game.GamePlayer.currentTargetIndex].bAlive);
                 pad.Hold(Vector2.Zero, Vector2.Zero, 0, 0);
 
-                // A kick that lands (ENY_attack) costs 5 life; under 0 the player starts over.
-                yield return WaitFor(() => !game.GamePlayer.bHit);
-                int life = game.mission.lifePoint;
-                game.GamePlayer.bHit = true;
-                yield return 2;
-                Assert.Equal(life - 5, game.mission.lifePoint);
-                yield return WaitFor(() => !game.GamePlayer.bHit);
+                // The enemy closes in and its kick costs 5 life; under 0 the player starts over.
+                yield return WaitFor(() => game.mission.lifePoint == 95, 1200);
                 game.mission.lifePoint = 2;
-                game.GamePlayer.bHit = true;
-                yield return 2;
-                Assert.Equal(100, game.mission.lifePoint);
+                yield return WaitFor(() => game.mission.lifePoint == 100, 1200);
                 Assert.Equal(Vector3.Zero, game.GamePlayer.loadedModel_.Transform.Translation);
             }
         }
