@@ -6,25 +6,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static DraroRia.Tests.GameRunner;
-using static DraroRia.Tests.MissionTests;
 
 namespace DraroRia.Tests
 {
     public class FightTests
     {
-        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, Hidden).GetValue(target);
-        }
-
-        static void SetField(object target, string name, object value)
-        {
-            FieldInfo field = target.GetType().GetField(name, Hidden);
-            field.SetValue(target, value is int && field.FieldType.IsEnum ? Enum.ToObject(field.FieldType, value) : value);
-        }
-
         /// <summary>
         /// Lets the street fight's delay run out.
         /// </summary>
@@ -292,7 +278,7 @@ namespace DraroRia.Tests
                 yield return 60;
                 Assert.NotEqual(patrol, game.Boss.ENY_loadedModel_.Transform.Translation);
 
-                MethodInfo hit = typeof(BOSS).GetMethod("hitUpdate", Hidden);
+                MethodInfo hit = typeof(BOSS).GetMethod("hitUpdate", BindingFlags.NonPublic | BindingFlags.Instance);
                 int[] rings = { 0, 0, 0, 1, 1, 1, 1, 2 };
                 for (int i = 1; i <= 17; i++)
                 {

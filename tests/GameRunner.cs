@@ -10,10 +10,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -129,6 +131,48 @@ namespace DraroRia.Tests
             yield return 60;
             yield return Press(pad, Buttons.A);
             yield return 10;
+        }
+
+        /// <summary>
+        /// A new game whose five basic hints are behind the player, as a loaded save has them.
+        /// </summary>
+        public static IEnumerable PlayAfterTutorial(VirtualGamePad pad)
+        {
+            yield return StartNewGame(pad);
+            Tutorials.bMoveTutorialDone = Tutorials.bKickTutorialDone = Tutorials.bMapTutorialDone = true;
+            Tutorials.bPauseTutorialDone = Tutorials.bControlsTutorialDone = true;
+            Tutorials.bMoveTutorialDoing = Tutorials.bKickTutorialDoing = false;
+            Tutorials.bInteractionTutorialDone = Tutorials.bKameTutorialDone = Tutorials.bTargetTutorialDone = true;
+            Tutorials.bHitTutorialDone = Tutorials.bFlyTutorialDone = true;
+            Game1.Instance.missionHUD.messageTimer = 0;
+            yield return 2;
+        }
+
+        public static void Teleport(Game1 game, Vector3 position)
+        {
+            Matrix m = game.GamePlayer.loadedModel_.Transform;
+            m.Translation = new Vector3(position.X, 0, position.Z);
+            game.GamePlayer.loadedModel_.Transform = m;
+        }
+
+        public static IEnumerable WaitFor(Func<bool> done, int frames = 600, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
+        {
+            for (int i = 0; i < frames && !done(); i++)
+                yield return 0;
+            Assert.True(done(), "waited in vain at " + System.IO.Path.GetFileName(file) + ":" + line);
+        }
+
+        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, Hidden).GetValue(target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            FieldInfo field = target.GetType().GetField(name, Hidden);
+            field.SetValue(target, value is int && field.FieldType.IsEnum ? Enum.ToObject(field.FieldType, value) : value);
         }
 
         public static GameScreen Top(Game1 game)

@@ -89,7 +89,7 @@ namespace DraroRia.Tests
                 yield return 30;
                 yield return Press(pad, Buttons.B);
                 MessageBoxScreen box = Assert.IsType<MessageBoxScreen>(Top(game));
-                Assert.Contains("Are you sure you want to exit the Game?", (string)typeof(MessageBoxScreen).GetField("message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                Assert.Contains("Are you sure you want to exit the Game?", (string)Field(box, "message"));
 
                 yield return Press(pad, Buttons.A);
                 yield return 30;

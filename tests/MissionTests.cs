@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -12,28 +10,6 @@ namespace DraroRia.Tests
 {
     public class MissionTests
     {
-        /// <summary>
-        /// A new game whose five basic hints are behind the player, as a loaded save has them.
-        /// </summary>
-        internal static IEnumerable PlayAfterTutorial(VirtualGamePad pad)
-        {
-            yield return StartNewGame(pad);
-            Tutorials.bMoveTutorialDone = Tutorials.bKickTutorialDone = Tutorials.bMapTutorialDone = true;
-            Tutorials.bPauseTutorialDone = Tutorials.bControlsTutorialDone = true;
-            Tutorials.bMoveTutorialDoing = Tutorials.bKickTutorialDoing = false;
-            Tutorials.bInteractionTutorialDone = Tutorials.bKameTutorialDone = Tutorials.bTargetTutorialDone = true;
-            Tutorials.bHitTutorialDone = Tutorials.bFlyTutorialDone = true;
-            Game1.Instance.missionHUD.messageTimer = 0;
-            yield return 2;
-        }
-
-        internal static void Teleport(Game1 game, Vector3 position)
-        {
-            Matrix m = game.GamePlayer.loadedModel_.Transform;
-            m.Translation = new Vector3(position.X, 0, position.Z);
-            game.GamePlayer.loadedModel_.Transform = m;
-        }
-
         /// <summary>
         /// Offers a mission of a kind as a person does and accepts it with A.
         /// </summary>
@@ -46,13 +22,6 @@ namespace DraroRia.Tests
             yield return Press(pad, Buttons.A);
             Assert.True(game.mission.bActive);
             Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);
-        }
-
-        internal static IEnumerable WaitFor(Func<bool> done, int frames = 600, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
-        {
-            for (int i = 0; i < frames && !done(); i++)
-                yield return 0;
-            Assert.True(done(), "waited in vain at " + System.IO.Path.GetFileName(file) + ":" + line);
         }
 
         [Fact]

@@ -203,9 +203,9 @@ namespace DraroRia.Tests
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
                 // A track that ends is started again on the next frame: look over a few frames.
-                yield return MissionTests.WaitFor(() => GameSound.soundMenuInstance.State == SoundState.Playing, 60);
+                yield return WaitFor(() => GameSound.soundMenuInstance.State == SoundState.Playing, 60);
                 yield return StartNewGame(pad);
-                yield return MissionTests.WaitFor(() => GameSound.soundMenuInstance.State != SoundState.Playing
+                yield return WaitFor(() => GameSound.soundMenuInstance.State != SoundState.Playing
                     && GameSound.soundAmbientInstance.State == SoundState.Playing
                     && new[] { GameSound.soundMusicInstance1, GameSound.soundMusicInstance2, GameSound.soundMusicInstance3 }.Any(s => s.State == SoundState.Playing), 60);
 

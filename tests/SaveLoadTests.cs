@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static DraroRia.Tests.GameRunner;
-using static DraroRia.Tests.MissionTests;
 
 namespace DraroRia.Tests
 {
@@ -89,7 +88,7 @@ namespace DraroRia.Tests
 
                 yield return Press(pad, Buttons.DPadDown, Buttons.A);
                 var box = Assert.IsType<MessageBoxScreen>(Top(game));
-                Assert.StartsWith("Are you sure you want to create savegame02?", (string)typeof(MessageBoxScreen).GetField("message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box));
+                Assert.StartsWith("Are you sure you want to create savegame02?", (string)Field(box, "message"));
                 yield return Press(pad, Buttons.B);
                 yield return 20;
                 Assert.False(File.Exists(Path.Combine(folder, "savegame02.sav")));
