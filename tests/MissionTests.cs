@@ -32,10 +32,24 @@ namespace DraroRia.Tests
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
                 yield return PlayAfterTutorial(pad);
-                Vector3[] people = game.newNpcList.Select(n => n.NPC_loadedModel_.Transform.Translation).ToArray();
                 Vector3[] cars = game.newCarList.Select(c => c.CAR_loadedModel_.Transform.Translation).ToArray();
-                yield return 120;
-                Assert.True(game.newNpcList.Where((n, i) => n.NPC_loadedModel_.Transform.Translation != people[i]).Count() > 3);
+                // A person counts once it walks (clip 1) up to its waypoint from several units away.
+                var walkedFrom = new Vector3?[game.newNpcList.Count];
+                var reached = new bool[walkedFrom.Length];
+                for (int frame = 0; frame < 1800 && reached.Count(r => r) < 3; frame++)
+                {
+                    for (int i = 0; i < walkedFrom.Length; i++)
+                    {
+                        NPC npc = game.newNpcList[i];
+                        Vector3 at = npc.NPC_loadedModel_.Transform.Translation;
+                        Vector3 target = game.waypoints.WayPointsList[(int)Field(npc, "NPC_TargetPointIndex")];
+                        walkedFrom[i] = npc.NPC_curAnimationInstance_ == 1 ? walkedFrom[i] ?? at : null;
+                        reached[i] |= walkedFrom[i] != null && Vector3.Distance(at, target) < 0.8f && Vector3.Distance(at, walkedFrom[i].Value) > 4;
+                    }
+                    yield return 0;
+                }
+                Assert.True(reached.Count(r => r) >= 3);
+                Assert.DoesNotContain(game.newNpcList, n => float.IsNaN(n.NPC_loadedModel_.Transform.Translation.X));
                 Assert.True(game.newCarList.Where((c, i) => c.CAR_loadedModel_.Transform.Translation != cars[i]).Count() > 3);
             }
         }

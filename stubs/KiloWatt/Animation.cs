@@ -94,8 +94,8 @@ namespace KiloWatt.Animation.Animation
     }
 
     /// <summary>
-    /// Plays one clip, or blends from one clip to another over a transition time: both advance
-    /// until the transition is over, then only the new one does.
+    /// Plays one clip, or blends from one clip to another over a transition time: the old clip
+    /// holds its pose while it fades out, only the new one plays on.
     /// </summary>
     public class AnimationBlender
     {
@@ -145,7 +145,6 @@ namespace KiloWatt.Animation.Animation
         {
             if (from != null && transitionLeft > 0)
             {
-                from.Advance(seconds);
                 transitionLeft -= seconds;
             }
             if (to != null)
