@@ -12,6 +12,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
+using DraroRia.Screens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -128,9 +129,9 @@ namespace DraroRia.Tests
         {
             yield return 30;
             yield return Press(pad, Buttons.Start, Buttons.Start, Buttons.A);
-            yield return 60;
+            yield return WaitFor(() => Top(Game1.Instance) is GameplayScreen, 120);
             yield return Press(pad, Buttons.A);
-            yield return 10;
+            yield return WaitFor(() => Game1.Instance.gameStatus == Game1.GameStatus.GAME, 30);
         }
 
         /// <summary>

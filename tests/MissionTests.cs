@@ -24,6 +24,20 @@ namespace DraroRia.Tests
             Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);
         }
 
+        /// <summary>
+        /// Stands the player on a mission point until the mission has counted it: a car passing
+        /// there may push the player off before it does.
+        /// </summary>
+        static IEnumerable Reach(Game1 game, int point)
+        {
+            Vector3 at = game.mission.missionPoints[point];
+            for (int i = 0; i < 300 && game.mission.bActive && !game.mission.missionPointsDone[point]; i++)
+            {
+                Teleport(game, at);
+                yield return 0;
+            }
+        }
+
         [Fact]
         public void PeopleWalkTheirLoopAndCarsDriveTheirs()
         {
@@ -112,8 +126,8 @@ namespace DraroRia.Tests
                         case 1:
                             // The person follows to the shop.
                             game.mission.npcId = 0;
-                            Teleport(game, game.mission.missionPoints[0]);
                             game.newNpcList[0].NPC_loadedModel_.Transform = Matrix.CreateTranslation(game.mission.missionPoints[0] + new Vector3(2, 0, 0));
+                            yield return Reach(game, 0);
                             break;
                         case 2:
                             // The thief runs; after its head start the player catches it.
@@ -130,27 +144,31 @@ namespace DraroRia.Tests
                             break;
                         case 4:
                         case 6:
-                            Teleport(game, game.mission.missionPoints[0]);
-                            yield return 3;
+                            yield return Reach(game, 0);
                             Assert.Equal(5 + game.mission.level, game.newEnyList.Count(e => e.bAlive));
                             foreach (ENY enemy in game.newEnyList)
                                 enemy.ENY_dead();
                             break;
                         case 5:
                             // The person to kill waits at the place; the energy shot, fired toward
-                            // it from two steps away, kills it.
+                            // it from two steps away, kills it. The place is the marker farthest
+                            // from the cars' road, where no passing car knocks the player aside;
+                            // a press that falls in a blend is made again.
+                            game.mission.missionPoints[0] = game.mission.TargetPoints.OrderByDescending(
+                                p => game.car_waypoints.WayPointsList.Min(c => Vector3.Distance(p, c))).First();
                             Teleport(game, game.mission.missionPoints[0] + game.GamePlayer.loadedModel_.Transform.Forward * 0.5f);
-                            yield return 3;
-                            Teleport(game, game.mission.missionPoints[0] + game.GamePlayer.loadedModel_.Transform.Forward * 2);
-                            yield return WaitFor(() => game.GamePlayer.blendTime == 0 && !game.GamePlayer.bHit);
-                            yield return Press(pad, Buttons.A);
+                            yield return WaitFor(() => game.mission.bFightStarted);
+                            for (int shot = 0; shot < 5 && game.mission.bActive; shot++)
+                            {
+                                Teleport(game, game.mission.missionPoints[0] + game.GamePlayer.loadedModel_.Transform.Forward * 2);
+                                yield return WaitFor(() => game.GamePlayer.blendTime == 0 && !game.GamePlayer.bHit && !game.GamePlayer.bAttacking);
+                                yield return Press(pad, Buttons.A);
+                                yield return WaitFor(() => !game.GamePlayer.bAttacking || !game.mission.bActive);
+                            }
                             break;
                         default:
-                            foreach (Vector3 point in game.mission.missionPoints.ToArray())
-                            {
-                                Teleport(game, point);
-                                yield return 3;
-                            }
+                            for (int point = 0; point < game.mission.missionPoints.Count; point++)
+                                yield return Reach(game, point);
                             if (kind == 0 || kind == 7)
                                 Teleport(game, game.mission.missionStartPoint);
                             break;

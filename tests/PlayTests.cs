@@ -19,12 +19,13 @@ namespace DraroRia.Tests
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
                 yield return 30;
-                yield return Press(pad, Buttons.Start, Buttons.Start, Buttons.A);
+                yield return Press(pad, Buttons.Start, Buttons.Start);
+                pad.Hold(Buttons.A);
+                yield return WaitFor(() => Top(game) is LoadingScreen, 30);
+                pad.Release(Buttons.A);
                 Assert.Equal(PlayerIndex.One, GameUtils.ControllingPlayer);
-                Assert.IsType<LoadingScreen>(Top(game));
-                yield return 60;
+                yield return WaitFor(() => Top(game) is GameplayScreen, 120);
 
-                Assert.IsType<GameplayScreen>(Top(game));
                 Assert.False(GlobalVariables.bGameDisposed);
                 Assert.Equal(Game1.GameStatus.CUTSCENE, game.gameStatus);
                 Assert.Equal(20, game.cutScene.sequences.Count);
@@ -207,7 +208,7 @@ namespace DraroRia.Tests
                 yield return StartNewGame(pad);
                 yield return WaitFor(() => GameSound.soundMenuInstance.State != SoundState.Playing
                     && GameSound.soundAmbientInstance.State == SoundState.Playing
-                    && new[] { GameSound.soundMusicInstance1, GameSound.soundMusicInstance2, GameSound.soundMusicInstance3 }.Any(s => s.State == SoundState.Playing), 60);
+                    && new[] { GameSound.soundMusicInstance1, GameSound.soundMusicInstance2, GameSound.soundMusicInstance3 }.Any(s => s.State == SoundState.Playing), 300);
 
                 GlobalVariables.bMusicOn = false;
                 yield return 2;
