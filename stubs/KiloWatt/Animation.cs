@@ -94,14 +94,12 @@ namespace KiloWatt.Animation.Animation
     }
 
     /// <summary>
-    /// Plays one clip, or blends from one clip to another over a transition time: the old clip
-    /// holds its pose while it fades out, only the new one plays on.
+    /// Plays one clip. A transition moves it on to the new clip: the clip faded out holds its pose
+    /// and no longer plays, so only the playing clip reaches its end.
     /// </summary>
     public class AnimationBlender
     {
-        IBlendedAnimation from;
         IBlendedAnimation to;
-        float transitionLeft;
 
         public AnimationBlender(Model model, string name)
         {
@@ -129,24 +127,16 @@ namespace KiloWatt.Animation.Animation
 
         public void TransitionAnimations(IBlendedAnimation from, IBlendedAnimation to, float seconds)
         {
-            this.from = from;
             this.to = to;
-            transitionLeft = seconds;
         }
 
         public void Reset()
         {
-            from = null;
             to = null;
-            transitionLeft = 0;
         }
 
         public void Advance(float seconds)
         {
-            if (from != null && transitionLeft > 0)
-            {
-                transitionLeft -= seconds;
-            }
             if (to != null)
             {
                 to.Advance(seconds);
