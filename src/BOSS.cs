@@ -576,7 +576,9 @@ namespace DraroRia
                 ENY_TargetPointIndex = GetNextWaypoint(Boss_WayPointsList_High, 0);
             }
 
-            // Placing the boss resets rotation to identity as well as position.
+            // Placing the boss resets rotation to identity as well as position. The new target
+            // counts as taken, so the boss heads for point 1 and not beyond it.
+            ENY_onWayPoint = true;
             ENY_loadedModel_.Transform = Matrix.Identity*Matrix.CreateTranslation(top);
         }
 

@@ -550,8 +550,8 @@ namespace DraroRia
 
                                 GameSound.soundClacsonInstance.Pitch = this.carPitch;
                                 // Horn is louder the nearer the player: at 5 units the volume is
-                                // 0.2 + 0.2 = 0.4.
-                                GameSound.soundClacsonInstance.Volume = 0.2f + 1 / distanceToNext;
+                                // 0.2 + 0.2 = 0.4, and it is at most 1.
+                                GameSound.soundClacsonInstance.Volume = Math.Min(1f, 0.2f + 1 / distanceToNext);
                                 GameSound.soundClacsonInstance.Play();
                             }
                         }

@@ -264,9 +264,9 @@ namespace DraroRia
 
 
 
-                // A centre lying exactly on the same X or Z line as the other sphere is reported
-                // as a hit but not pushed apart, which also avoids dividing by a zero length.
-                if (tempP.X != 0 && tempP.Y != 0)
+                // A centre lying exactly on the other sphere's centre is reported as a hit but not
+                // pushed apart, which avoids dividing by a zero length.
+                if (tempP.X != 0 || tempP.Y != 0)
                 {
 
                     float length = tempP.Length();

@@ -438,6 +438,7 @@ namespace DraroRia
             {
                 sequences.Clear();
             }
+            spritebatch.Dispose();
 
             // The narration instance is disposed but the field keeps the reference; the next
             // cutscene constructor replaces it with a fresh CreateInstance before playing.

@@ -474,7 +474,8 @@ namespace DraroRia
             if (enyToPlayerDist > 5)
             {
                 //reenter attack mode, or reset attack for this particular ENY if player hit by it
-                Game1.Instance.GamePlayer.bAttacked = false;
+                if (bAttacking)
+                    Game1.Instance.GamePlayer.bAttacked = false;
                 bAttacking = false;
                 reAttackTimer += 0.01f;
                 bAttackDone = false;

@@ -770,9 +770,9 @@ namespace DraroRia
 
             Color[] data = new Color[outerRadius * outerRadius];
 
-            // Colour the entire texture white first.
+            // Colour the entire texture transparent first.
             for (int i = 0; i < data.Length; i++)
-                data[i] = Color.White;
+                data[i] = Color.Transparent;
 
             // Work out the minimum step necessary using trigonometry + sine approximation.
             double angleStep = 1f / radius;

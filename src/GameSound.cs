@@ -56,8 +56,8 @@ namespace DraroRia
         public static SoundEffectInstance soundMenuSelectInstance;
          
         /// <summary>
-        /// Index 0–2 of the free-play track. It is drawn again each time any music instance starts
-        /// from a stopped state.
+        /// Index 0–2 of the free-play track. It is drawn again each time free play finds all three
+        /// tracks stopped.
         /// </summary>
         private int song;
         private System.Random rand = new System.Random();
@@ -128,8 +128,6 @@ namespace DraroRia
         /// <summary>
         /// Volume is applied only on a fresh start. A paused or playing instance keeps its old
         /// volume, so a change to musicVol is heard only after the track stops and starts again.
-        /// Picking the next song here means the track played in free play changes whenever any
-        /// music restarts.
         /// </summary>
         public void SoundMusicPlay(SoundEffectInstance music, float volume)
         {
@@ -137,8 +135,6 @@ namespace DraroRia
             {
                 music.Volume = volume;
                 music.Play();
-                
-                this.song = rand.Next(3);
             }
             else
                 music.Resume();
@@ -201,8 +197,6 @@ namespace DraroRia
             // cut scenes.
             if (GlobalVariables.bMusicOn == false)
             {
-                GameSound.soundAmbientInstance.Stop();
-
                 GameSound.soundCutSInstance.Stop();
                
                 GameSound.soundFightInstance.Stop();
@@ -217,6 +211,8 @@ namespace DraroRia
                 {
                     SoundAmbientPlay();
                 }
+                else
+                    GameSound.soundAmbientInstance.Stop();
             }
             else if (Game1.Instance.screenManager.GetScreens().Count() > 1)
             {
@@ -281,8 +277,10 @@ namespace DraroRia
                         GameSound.soundFightInstance.Stop();
 
                         // Only the selected free-play track runs; the other two are stopped so a
-                        // change of song never overlaps tracks. The new song is picked when a
-                        // track restarts, so the selected track can change on the next call.
+                        // change of song never overlaps tracks. The new song is picked while no
+                        // free-play track plays, so the picked track is the one that starts.
+                        if (GameSound.soundMusicInstance1.State == SoundState.Stopped && GameSound.soundMusicInstance2.State == SoundState.Stopped && GameSound.soundMusicInstance3.State == SoundState.Stopped)
+                            this.song = rand.Next(3);
                         if (this.song == 0)
                         {
                             SoundMusicPlay(GameSound.soundMusicInstance1, (GlobalVariables.musicVol / 100f));

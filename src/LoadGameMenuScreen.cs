@@ -45,18 +45,18 @@ namespace DraroRia
         public LoadGameMenuScreen() : base("Load Game")
         {
             // Create our menu entries.
-            LoadGame01 = new MenuEntry(string.Empty);
-            LoadGame02 = new MenuEntry(string.Empty);
-            LoadGame03 = new MenuEntry(string.Empty);
-            LoadGame04 = new MenuEntry(string.Empty);
-            LoadGame05 = new MenuEntry(string.Empty);
-            LoadGame06 = new MenuEntry(string.Empty);
-            LoadGame07 = new MenuEntry(string.Empty);
-            LoadGame08 = new MenuEntry(string.Empty);
-            LoadGame09 = new MenuEntry(string.Empty);
-            LoadGame10 = new MenuEntry(string.Empty);
+            LoadGame01 = new MenuEntry("empty slot");
+            LoadGame02 = new MenuEntry("empty slot");
+            LoadGame03 = new MenuEntry("empty slot");
+            LoadGame04 = new MenuEntry("empty slot");
+            LoadGame05 = new MenuEntry("empty slot");
+            LoadGame06 = new MenuEntry("empty slot");
+            LoadGame07 = new MenuEntry("empty slot");
+            LoadGame08 = new MenuEntry("empty slot");
+            LoadGame09 = new MenuEntry("empty slot");
+            LoadGame10 = new MenuEntry("empty slot");
 
-            // Texts start empty; if no device is connected yet, they stay empty until
+            // Texts start as empty slots; if no device is connected yet, they stay so until
             // SetMenuEntryText runs again.
             SetMenuEntryText();
 

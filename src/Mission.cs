@@ -320,9 +320,13 @@ namespace DraroRia
             bKiller = false;
             bCaptured = false;
             bEscaped = false;
+            // A chase that is called off takes its thief away and lets the player move again.
+            if (bEscapeStarted)
+                Game1.Instance.newEnyList[0].bAlive = false;
             bEscapeStarted = false;
             npcId = -1;
             bActive = false;
+            GlobalVariables.bPlayerStopped = false;
             countDown = 0;
             elapsedCountDown = 0;
             totalCheckPoints = 0;

@@ -83,13 +83,13 @@ namespace DraroRia
             // npcIndex cycles 0,1,2,3 across successive NPCs. Each time it wraps,
             // currentNPCcreationTurn goes up by one, so every block of four NPCs shares a turn
             // value.
-            npcIndex = GlobalVariables.currentNPCindex;
-            GlobalVariables.currentNPCindex++;
             if(GlobalVariables.currentNPCindex > 3)
             {
                 GlobalVariables.currentNPCcreationTurn++;
                 GlobalVariables.currentNPCindex = 0;
             }
+            npcIndex = GlobalVariables.currentNPCindex;
+            GlobalVariables.currentNPCindex++;
 
             bEvil = false;
             if(Game1.Instance.mission != null)
@@ -577,7 +577,7 @@ namespace DraroRia
                     // written back right away, so later tests start from the corrected position.
                     bool bNpcCollision = CollisionSystem.bSphereTest(Game1.Instance.newNpcList[i].NPC_loadedModel_.Transform, ref lastMatrix, strength, strength);
                     NPC_loadedModel_.Transform = lastMatrix;
-                    bCollided = bNpcCollision;
+                    bCollided |= bNpcCollision;
 
                     Vector3 otherPos = Game1.Instance.newNpcList[i].NPC_loadedModel_.Transform.Translation;
                     Vector3 toOther = lastMatrix.Translation - otherPos;

@@ -178,7 +178,8 @@ namespace DraroRia
                         if (asyncResult.IsCompleted)
                         {
                             storageDevice = StorageDevice.EndShowSelector(asyncResult);
-                            savingState = SavingState.ReadyToOpenStorageContainer;
+                            // A cancelled selector gives no device and ends the save or load.
+                            savingState = storageDevice == null ? SavingState.NotSaving : SavingState.ReadyToOpenStorageContainer;
                         }
                         break;
                     case SavingState.ReadyToOpenStorageContainer:
@@ -252,12 +253,15 @@ namespace DraroRia
                 {
                     // Any other failure reopens the selector only when the device is missing or
                     // disconnected; savingState is left unchanged, so the failed step runs again
-                    // once GetDevice clears bOpeningDevice.
+                    // once GetDevice clears bOpeningDevice. With the device still there the save
+                    // or load ends, as after an IOException.
                     if (storageDevice == null || !storageDevice.IsConnected)
                     {
                         bOpeningDevice = true;
                         getDeviceSelected();
                     }
+                    else
+                        savingState = SavingState.NotSaving;
                 }
             }
         }
@@ -516,14 +520,14 @@ namespace DraroRia
         /// </summary>
         public int CheckFileExistence(string FileName)
         {
-            if (!Guide.IsVisible)
+            if (storageDevice == null || !storageDevice.IsConnected)
             {
-                if (storageDevice == null || !storageDevice.IsConnected)
+                if (!Guide.IsVisible)
                 {
                     bOpeningDevice = true;
                     getDeviceSelected();
-                    return -1;
                 }
+                return -1;
             }
 
             IAsyncResult asyncContainerResult = storageDevice.BeginOpenContainer("FallenAngelStorage", null, null);

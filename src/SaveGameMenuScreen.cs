@@ -37,19 +37,19 @@ namespace DraroRia
         public SaveGameMenuScreen()
             : base("Save Game") 
         {
-            LoadGame01 = new MenuEntry(string.Empty);
-            LoadGame02 = new MenuEntry(string.Empty);
-            LoadGame03 = new MenuEntry(string.Empty);
-            LoadGame04 = new MenuEntry(string.Empty);
-            LoadGame05 = new MenuEntry(string.Empty);
-            LoadGame06 = new MenuEntry(string.Empty);
-            LoadGame07 = new MenuEntry(string.Empty);
-            LoadGame08 = new MenuEntry(string.Empty);
-            LoadGame09 = new MenuEntry(string.Empty);
-            LoadGame10 = new MenuEntry(string.Empty);
+            LoadGame01 = new MenuEntry("empty slot");
+            LoadGame02 = new MenuEntry("empty slot");
+            LoadGame03 = new MenuEntry("empty slot");
+            LoadGame04 = new MenuEntry("empty slot");
+            LoadGame05 = new MenuEntry("empty slot");
+            LoadGame06 = new MenuEntry("empty slot");
+            LoadGame07 = new MenuEntry("empty slot");
+            LoadGame08 = new MenuEntry("empty slot");
+            LoadGame09 = new MenuEntry("empty slot");
+            LoadGame10 = new MenuEntry("empty slot");
 
             // Slot labels must be set before the entries are added and drawn; if no storage device
-            // is open they keep empty text until a device is chosen.
+            // is open they show empty slots until a device is chosen.
             SetMenuEntryText();
 
             // A selector that this started has returned by now: list the slots.

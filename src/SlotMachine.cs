@@ -78,22 +78,22 @@ namespace DraroRia
             this.objAHUD.Width = this.screenWidth / 9;
             this.objAHUD.X = (int)((float)this.screenWidth * 0.387f);
             this.objAHUD.Y = (int)((float)this.screenHeight * 0.69f);
-            // Crop zones show one symbol high (texture-independent: a sixth of the screen) and
-            // only set their size here. Y is driven by objUpdate and by the STOP state.
-            this.objACropZone.Height = this.screenHeight / 6;
-            this.objACropZone.Width = this.screenWidth / 10;
+            // Crop zones show one symbol of the reel texture (a fifth of its height, its whole
+            // width) and only set their size here. Y is driven by objUpdate and by the STOP state.
+            this.objACropZone.Height = this.objsTex.Height / 5;
+            this.objACropZone.Width = this.objsTex.Width;
             this.objBHUD.Height = this.screenHeight / 6;
             this.objBHUD.Width = this.screenWidth / 9;
             this.objBHUD.X = (int)((float)this.screenWidth * 0.502f);
             this.objBHUD.Y = (int)((float)this.screenHeight * 0.69f);
-            this.objBCropZone.Height = this.screenHeight / 6;
-            this.objBCropZone.Width = this.screenWidth / 10;
+            this.objBCropZone.Height = this.objsTex.Height / 5;
+            this.objBCropZone.Width = this.objsTex.Width;
             this.objCHUD.Height = this.screenHeight / 6;
             this.objCHUD.Width = this.screenWidth / 9;
             this.objCHUD.X = (int)((float)this.screenWidth * 0.614f);
             this.objCHUD.Y = (int)((float)this.screenHeight * 0.69f);
-            this.objCCropZone.Height = this.screenHeight / 6;
-            this.objCCropZone.Width = this.screenWidth / 10;
+            this.objCCropZone.Height = this.objsTex.Height / 5;
+            this.objCCropZone.Width = this.objsTex.Width;
 
             this.aHUD.Height = 64;
             this.aHUD.Width = 64;
@@ -123,7 +123,7 @@ namespace DraroRia
         {
             this.spritebatch.Begin();
             float rotation = 0f;
-            Vector2 origin = new Vector2((float)(this.objAHUD.Width / 2), 0f);
+            Vector2 origin = new Vector2((float)(this.objACropZone.Width / 2), 0f);
             SpriteEffects spriteEfects = SpriteEffects.None;
             // The reels are drawn before the base artwork, so the base frame covers their edges.
             // Swapping this order would put the reels on top.

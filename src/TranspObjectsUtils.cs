@@ -121,11 +121,11 @@ namespace DraroRia
             for (int c = 0; c < Game1.Instance.newCarList.Count; c++)
             {
 
-                // A red ambient level of 0.5 or more counts as daylight, and the method returns at
-                // once without drawing any glow.
+                // A red ambient level of 0.5 or more counts as daylight, and the loop ends at once
+                // without drawing any glow.
                 if (Game1.Instance.AmbientLight.X >= 0.500f)
                 {
-                    return;
+                    break;
                 }
                 Matrix[] transforms = new Matrix[Game1.Instance.CarLights.Bones.Count];
                 Game1.Instance.CarLights.CopyAbsoluteBoneTransformsTo(transforms);

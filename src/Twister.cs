@@ -151,7 +151,7 @@ namespace DraroRia
 
         /// <summary>
         /// Draws only while visible. Device states are changed here and restored at the end, so the
-        /// next draws get opaque blending and normal depth.
+        /// next draws get opaque blending, normal depth and counter-clockwise culling.
         /// </summary>
         public void draw()
         {
@@ -193,6 +193,7 @@ namespace DraroRia
 
                 Game1.Instance.device.BlendState = BlendState.Opaque;
                 Game1.Instance.device.DepthStencilState = DepthStencilState.Default;
+                Game1.Instance.device.RasterizerState = RasterizerState.CullCounterClockwise;
             }
         }
 

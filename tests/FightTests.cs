@@ -3,6 +3,7 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static DraroRia.Tests.GameRunner;
@@ -33,6 +34,17 @@ namespace DraroRia.Tests
                 Teleport(game, new Vector3(2, 0, 2));
                 yield return StartStreetFight(game);
                 Assert.Equal(5 + game.mission.level, game.newEnyList.Count(e => e.bAlive));
+                // While one enemy kicks, the others far off leave the player claimed by it.
+                ENY kicker = game.newEnyList[1];
+                for (int i = 0; i < 600 && !(bool)Field(kicker, "bAttacking"); i++)
+                {
+                    Matrix m = game.GamePlayer.loadedModel_.Transform;
+                    kicker.ENY_loadedModel_.Transform = Matrix.CreateTranslation(m.Translation + m.Backward * 0.8f);
+                    foreach (ENY other in game.newEnyList.Where(e => e != kicker))
+                        other.ENY_loadedModel_.Transform = Matrix.CreateTranslation(m.Translation + new Vector3(10, 0, 0));
+                    yield return 0;
+                }
+                Assert.True((bool)Field(kicker, "bAttacking") && game.GamePlayer.bAttacked);
                 foreach (ENY other in game.newEnyList.Skip(1))
                     other.ENY_dead();
 
@@ -184,6 +196,9 @@ namespace DraroRia.Tests
                 Assert.Equal(8, game.mission.experiencePoint);
                 yield return WaitFor(() => Field(game.slotMachine, "slotStatus").ToString() == "STOP", 900);
                 Assert.Equal(8 + (int)Field(game.slotMachine, "wins"), game.mission.experiencePoint);
+                // Each reel shows the one symbol it stopped on: a fifth of the reel texture.
+                Texture2D reel = (Texture2D)Field(game.slotMachine, "objsTex");
+                Assert.Equal(new Rectangle(0, (int)Field(game.slotMachine, "objCindex") * reel.Height / 5, reel.Width, reel.Height / 5), Field(game.slotMachine, "objCCropZone"));
 
                 yield return Press(pad, Buttons.B);
                 Assert.Equal(Game1.GameStatus.GAME, game.gameStatus);

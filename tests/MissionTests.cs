@@ -65,6 +65,19 @@ namespace DraroRia.Tests
                 Assert.True(reached.Count(r => r) >= 3);
                 Assert.DoesNotContain(game.newNpcList, n => float.IsNaN(n.NPC_loadedModel_.Transform.Translation.X));
                 Assert.True(game.newCarList.Where((c, i) => c.CAR_loadedModel_.Transform.Translation != cars[i]).Count() > 3);
+
+                // A car honks at a person in its way, the louder the nearer the player, at most at
+                // full volume.
+                CAR car = game.newCarList[0];
+                for (int i = 0; i < 30; i++)
+                {
+                    Matrix m = car.CAR_loadedModel_.Transform;
+                    game.newNpcList[0].NPC_loadedModel_.Transform = Matrix.CreateTranslation(m.Translation - m.Forward * 2);
+                    game.newNpcList[0].vertPos = 0;
+                    Teleport(game, m.Translation + m.Right);
+                    yield return 0;
+                }
+                Assert.Equal(1f, GameSound.soundClacsonInstance.Volume, 3);
             }
         }
 

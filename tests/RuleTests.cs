@@ -51,7 +51,8 @@ namespace DraroRia.Tests
                 Assert.Equal(0.48f, player.Translation.Z, 3);
                 Matrix same = Matrix.CreateTranslation(1, 0, 0.4f);
                 Assert.True(CollisionSystem.bSphereTest(Matrix.CreateTranslation(1, 0, 0), ref same, 0.35f, 0.35f));
-                Assert.Equal(new Vector3(1, 0, 0.4f), same.Translation);
+                Assert.Equal(1f, same.Translation.X, 3);
+                Assert.Equal(0.55f, same.Translation.Z, 3);
                 Matrix far = Matrix.CreateTranslation(3, 0, 3);
                 Assert.False(CollisionSystem.bSphereTest(Matrix.CreateTranslation(1, 0, 0), ref far, 0.35f, 0.35f));
             }

@@ -100,6 +100,13 @@ namespace DraroRia.Tests
 
                 yield return Press(pad, Buttons.A);
                 Assert.Equal("savegame02", Labels(Assert.IsType<SaveGameMenuScreen>(Top(game)))[1]);
+
+                // A container that cannot be opened ends the save; it is not tried again each frame.
+                Directory.Delete(folder, true);
+                File.WriteAllText(folder, "");
+                yield return Press(pad, Buttons.A, Buttons.A);
+                yield return 10;
+                Assert.Equal("NotSaving", Field(game.saveGame, "savingState").ToString());
             }
         }
 
@@ -134,10 +141,17 @@ namespace DraroRia.Tests
 
             IEnumerable Script(Game1 game, VirtualGamePad pad)
             {
-                yield return StartNewGame(pad);
+                yield return PlayAfterTutorial(pad);
+                // A chase that the load calls off while the player is held lets go of the player
+                // and takes its thief away.
+                game.mission.generate(false, false, "Tester", 2);
+                game.mission.bActive = true;
+                yield return WaitFor(() => GlobalVariables.bPlayerStopped, 30);
                 yield return Press(pad, Buttons.Start, Buttons.DPadDown, Buttons.DPadDown, Buttons.A, Buttons.A);
                 yield return 40;
                 AssertRestored(game, saved);
+                Assert.False(GlobalVariables.bPlayerStopped);
+                Assert.False(game.newEnyList[0].bAlive);
                 yield return Press(pad, Buttons.DPadUp, Buttons.DPadUp, Buttons.A);
                 yield return 40;
                 Assert.IsType<GameplayScreen>(Top(game));
