@@ -62,6 +62,10 @@ namespace DraroRia.Tests
                 }
                 Assert.Equal(100 - (15 - game.mission.level), game.mission.angelPoint);
                 Assert.True(game.GamePlayer.bAttacking);
+                // The shot's twister puts the culling back once it is drawn.
+                yield return WaitFor(() => game.twister.bVisible, 60);
+                game.twister.draw();
+                Assert.Same(RasterizerState.CullCounterClockwise, game.GraphicsDevice.RasterizerState);
 
                 pad.Hold(Vector2.Zero, Vector2.Zero, 1, 0);
                 yield return 3;
