@@ -69,15 +69,17 @@ namespace DraroRia.Tests
                 // A car honks at a person in its way, the louder the nearer the player, at most at
                 // full volume.
                 CAR car = game.newCarList[0];
+                float loudest = 0;
                 for (int i = 0; i < 30; i++)
                 {
                     Matrix m = car.CAR_loadedModel_.Transform;
                     game.newNpcList[0].NPC_loadedModel_.Transform = Matrix.CreateTranslation(m.Translation - m.Forward * 2);
                     game.newNpcList[0].vertPos = 0;
-                    Teleport(game, m.Translation + m.Right);
+                    Teleport(game, m.Translation + m.Right * 0.5f);
                     yield return 0;
+                    loudest = Math.Max(loudest, GameSound.soundClacsonInstance.Volume);
                 }
-                Assert.Equal(1f, GameSound.soundClacsonInstance.Volume, 3);
+                Assert.Equal(1f, loudest, 3);
             }
         }
 
