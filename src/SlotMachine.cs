@@ -13,7 +13,7 @@ namespace DraroRia
     /// </summary>
     public class SlotMachine
     {
-        private SlotMachine.SlotStatus slotStatus;
+        private SlotStatus slotStatus;
         private SpriteBatch spritebatch;
         private Texture2D slotBaseTex;
         private Texture2D objsTex;
@@ -55,16 +55,16 @@ namespace DraroRia
 
         public SlotMachine(GraphicsDeviceManager graphics, ContentManager Content)
         {
-            white.R = (byte)255;
-            white.G = (byte)255;
-            white.B = (byte)255;
+            white.R = 255;
+            white.G = 255;
+            white.B = 255;
             // Alpha 254 rather than 255, with full RGB.
-            white.A = (byte)254;
+            white.A = 254;
 
             this.screenWidth = graphics.PreferredBackBufferWidth;
             // Height is stretched by 0.5%. Every layout below is a fraction of this value, not of
             // the raw back-buffer height.
-            this.screenHeight = (int)((float)graphics.PreferredBackBufferHeight * 1.005f);
+            this.screenHeight = (int)(graphics.PreferredBackBufferHeight * 1.005f);
             this.startY = 0;
             this.spritebatch = new SpriteBatch(graphics.GraphicsDevice);
             this.slotBaseTex = Content.Load<Texture2D>("slotBase");
@@ -76,34 +76,34 @@ namespace DraroRia
 
             this.objAHUD.Height = this.screenHeight / 6;
             this.objAHUD.Width = this.screenWidth / 9;
-            this.objAHUD.X = (int)((float)this.screenWidth * 0.387f);
-            this.objAHUD.Y = (int)((float)this.screenHeight * 0.69f);
+            this.objAHUD.X = (int)(this.screenWidth * 0.387f);
+            this.objAHUD.Y = (int)(this.screenHeight * 0.69f);
             // Crop zones show one symbol of the reel texture (a fifth of its height, its whole
             // width) and only set their size here. Y is driven by objUpdate and by the STOP state.
             this.objACropZone.Height = this.objsTex.Height / 5;
             this.objACropZone.Width = this.objsTex.Width;
             this.objBHUD.Height = this.screenHeight / 6;
             this.objBHUD.Width = this.screenWidth / 9;
-            this.objBHUD.X = (int)((float)this.screenWidth * 0.502f);
-            this.objBHUD.Y = (int)((float)this.screenHeight * 0.69f);
+            this.objBHUD.X = (int)(this.screenWidth * 0.502f);
+            this.objBHUD.Y = (int)(this.screenHeight * 0.69f);
             this.objBCropZone.Height = this.objsTex.Height / 5;
             this.objBCropZone.Width = this.objsTex.Width;
             this.objCHUD.Height = this.screenHeight / 6;
             this.objCHUD.Width = this.screenWidth / 9;
-            this.objCHUD.X = (int)((float)this.screenWidth * 0.614f);
-            this.objCHUD.Y = (int)((float)this.screenHeight * 0.69f);
+            this.objCHUD.X = (int)(this.screenWidth * 0.614f);
+            this.objCHUD.Y = (int)(this.screenHeight * 0.69f);
             this.objCCropZone.Height = this.objsTex.Height / 5;
             this.objCCropZone.Width = this.objsTex.Width;
 
             this.aHUD.Height = 64;
             this.aHUD.Width = 64;
-            this.aHUD.X = (int)((float)this.screenWidth * 0.35f);
-            this.aHUD.Y = (int)((float)this.screenHeight * 0.47f);
+            this.aHUD.X = (int)(this.screenWidth * 0.35f);
+            this.aHUD.Y = (int)(this.screenHeight * 0.47f);
 
             this.bHUD.Height = 64;
             this.bHUD.Width = 64;
-            this.bHUD.X = (int)((float)this.screenWidth * 0.65f);
-            this.bHUD.Y = (int)((float)this.screenHeight * 0.47f);
+            this.bHUD.X = (int)(this.screenWidth * 0.65f);
+            this.bHUD.Y = (int)(this.screenHeight * 0.47f);
         }
 
 
@@ -123,13 +123,13 @@ namespace DraroRia
         {
             this.spritebatch.Begin();
             float rotation = 0f;
-            Vector2 origin = new Vector2((float)(this.objACropZone.Width / 2), 0f);
+            Vector2 origin = new Vector2(this.objACropZone.Width / 2, 0f);
             SpriteEffects spriteEfects = SpriteEffects.None;
             // The reels are drawn before the base artwork, so the base frame covers their edges.
             // Swapping this order would put the reels on top.
-            this.spritebatch.Draw(this.objsTex, this.objAHUD, new Rectangle?(this.objACropZone), this.white, rotation, origin, spriteEfects, 0f);
-            this.spritebatch.Draw(this.objsTex, this.objBHUD, new Rectangle?(this.objBCropZone), this.white, rotation, origin, spriteEfects, 0f);
-            this.spritebatch.Draw(this.objsTex, this.objCHUD, new Rectangle?(this.objCCropZone), this.white, rotation, origin, spriteEfects, 0f);
+            this.spritebatch.Draw(this.objsTex, this.objAHUD, this.objACropZone, this.white, rotation, origin, spriteEfects, 0f);
+            this.spritebatch.Draw(this.objsTex, this.objBHUD, this.objBCropZone, this.white, rotation, origin, spriteEfects, 0f);
+            this.spritebatch.Draw(this.objsTex, this.objCHUD, this.objCCropZone, this.white, rotation, origin, spriteEfects, 0f);
             this.spritebatch.Draw(this.slotBaseTex, this.slotBaseHUD, this.white);
             this.spritebatch.Draw(Game1.Instance.missionHUD.aTex, this.aHUD, Color.White);
             this.spritebatch.Draw(Game1.Instance.missionHUD.bTex, this.bHUD, Color.White);
@@ -137,14 +137,14 @@ namespace DraroRia
             rotation = 0f;
             origin = new Vector2(0.0f, 0.0f);
             Vector2 textScale = new Vector2(scale, scale);
-            this.spritebatch.DrawString(this.font, "Press A to play!", new Vector2((float)this.screenWidth * 0.3f, this.screenHeight / 10 * 5.5f), Color.White, rotation, origin, textScale, spriteEfects, 1f);
-            this.spritebatch.DrawString(this.font, "Press B to Exit!", new Vector2((float)this.screenWidth * 0.6f, this.screenHeight / 10 * 5.5f), Color.White, rotation, origin, textScale, spriteEfects, 1f);
+            this.spritebatch.DrawString(this.font, "Press A to play!", new Vector2(this.screenWidth * 0.3f, this.screenHeight / 10 * 5.5f), Color.White, rotation, origin, textScale, spriteEfects, 1f);
+            this.spritebatch.DrawString(this.font, "Press B to Exit!", new Vector2(this.screenWidth * 0.6f, this.screenHeight / 10 * 5.5f), Color.White, rotation, origin, textScale, spriteEfects, 1f);
             scale = 0.8f;
             textScale = new Vector2(scale, scale);
             // Current experience points and the session's net winnings are drawn in black over the
             // base artwork.
-            this.spritebatch.DrawString(this.font, Game1.Instance.mission.experiencePoint.ToString(), new Vector2((float)this.screenWidth * 0.72f, (float)this.screenHeight * 0.69f), Color.Black, rotation, origin, textScale, spriteEfects, 1f);
-            this.spritebatch.DrawString(this.font, this.wins.ToString(), new Vector2((float)this.screenWidth * 0.74f, (float)this.screenHeight * 0.83f), Color.Black, rotation, origin, textScale, spriteEfects, 1f);
+            this.spritebatch.DrawString(this.font, Game1.Instance.mission.experiencePoint.ToString(), new Vector2(this.screenWidth * 0.72f, this.screenHeight * 0.69f), Color.Black, rotation, origin, textScale, spriteEfects, 1f);
+            this.spritebatch.DrawString(this.font, this.wins.ToString(), new Vector2(this.screenWidth * 0.74f, this.screenHeight * 0.83f), Color.Black, rotation, origin, textScale, spriteEfects, 1f);
             this.spritebatch.End();
             // The batch leaves alpha blending set, so opaque blending is restored for the 3D draws
             // that follow.
@@ -160,21 +160,21 @@ namespace DraroRia
         /// </summary>
         private void objUpdate(ref int index, ref float timer, int time, ref Rectangle cropzone, GameTime gameTime)
         {
-            int num = this.objsTex.Height / 5;
+            int symbolHeight = this.objsTex.Height / 5;
             if (index == -1)
             {
-                if ((double)timer > (double)time)
+                if (timer > time)
                 {
                     index = this.rand.Next(5);
-                    cropzone.Y = index * num;
+                    cropzone.Y = index * symbolHeight;
                     GameSound.soundMenuSelectInstance.Play();
                 }
                 else
                 {
-                    cropzone.Y = cropzone.Y + gameTime.ElapsedGameTime.Milliseconds;
-                    if ((double)cropzone.Y > (double)(5 * num))
+                    cropzone.Y += gameTime.ElapsedGameTime.Milliseconds;
+                    if (cropzone.Y > 5 * symbolHeight)
                         cropzone.Y = 0;
-                    timer = timer + (float)gameTime.ElapsedGameTime.Milliseconds;
+                    timer += gameTime.ElapsedGameTime.Milliseconds;
                 }
             }
         }
@@ -187,10 +187,10 @@ namespace DraroRia
         /// </summary>
         public void update(GameTime gameTime)
         {
-            int num = this.objsTex.Height / 5;
+            int symbolHeight = this.objsTex.Height / 5;
             switch (this.slotStatus)
             {
-                case SlotMachine.SlotStatus.GO:
+                case SlotStatus.GO:
                     Game1.Instance.gSound.SoundPlayLoop(GameSound.soundMenuMoveInstance, 1f);
                     // The stop times are 3.5 s, 4.5 s and 5.5 s, so the reels stop left to right
                     // about one second apart.
@@ -224,17 +224,15 @@ namespace DraroRia
                             GameSound.soundCorrectInstance.Play();
                         else
                             GameSound.soundIncorrectInstance.Play();
-                        this.slotStatus = SlotMachine.SlotStatus.STOP;
-                        break;
+                        this.slotStatus = SlotStatus.STOP;
                     }
-                    else
-                        break;
-                case SlotMachine.SlotStatus.STOP:
+                    break;
+                case SlotStatus.STOP:
                     // Each reel is snapped to its final symbol row so any partial scroll offset is
                     // removed.
-                    this.objACropZone.Y = this.objAindex * num;
-                    this.objBCropZone.Y = this.objBindex * num;
-                    this.objCCropZone.Y = this.objCindex * num;
+                    this.objACropZone.Y = this.objAindex * symbolHeight;
+                    this.objBCropZone.Y = this.objBindex * symbolHeight;
+                    this.objCCropZone.Y = this.objCindex * symbolHeight;
                     if (GameUtils.ButtonPressed(Buttons.A))
                     {
                         this.objAindex = this.objBindex = this.objCindex = -1;
@@ -244,18 +242,16 @@ namespace DraroRia
                         // refused bet still clears the last result.
                         if (Game1.Instance.mission.experiencePoint > 2)
                         {
-                            Game1.Instance.mission.experiencePoint = Game1.Instance.mission.experiencePoint - 2;
-                            this.slotStatus = SlotMachine.SlotStatus.GO;
-                            break;
+                            Game1.Instance.mission.experiencePoint -= 2;
+                            this.slotStatus = SlotStatus.GO;
                         }
                         else
                         {
-                            this.slotStatus = SlotMachine.SlotStatus.ERROR;
+                            this.slotStatus = SlotStatus.ERROR;
                             // A small positive timer starts the HUD message. ERROR leaves once the
                             // HUD brings this timer back to exactly 0.
                             Game1.Instance.missionHUD.messageTimer = 0.1f;
                             GameSound.soundIncorrectInstance.Play();
-                            break;
                         }
                     }
                     else
@@ -263,24 +259,18 @@ namespace DraroRia
                         // Leaves the game on B, or automatically once experience exceeds
                         // changeLevelMultiplier × level². For example, with a multiplier of 10 at
                         // level 3, having more than 90 points leaves.
-                        if (GameUtils.ButtonPressed(Buttons.B) || (double)Game1.Instance.mission.experiencePoint > (double)(Game1.Instance.mission.changeLevelMultiplier * Game1.Instance.mission.level * Game1.Instance.mission.level))
+                        if (GameUtils.ButtonPressed(Buttons.B) || Game1.Instance.mission.experiencePoint > Game1.Instance.mission.changeLevelMultiplier * Game1.Instance.mission.level * Game1.Instance.mission.level)
                         {
                             Game1.Instance.gameStatus = Game1.GameStatus.GAME;
-                            break;
                         }
-                        else
-                            break;
                     }
-                case SlotMachine.SlotStatus.ERROR:
+                    break;
+                case SlotStatus.ERROR:
                     Game1.Instance.missionHUD.missionTextUpdate(Game1.Instance.device, (float)gameTime.ElapsedGameTime.TotalSeconds, "You need some experience points to bet on this slot!");
-                    if ((double)Game1.Instance.missionHUD.messageTimer == 0.0)
+                    if (Game1.Instance.missionHUD.messageTimer == 0f)
                     {
-                        this.slotStatus = SlotMachine.SlotStatus.STOP;
-                        break;
+                        this.slotStatus = SlotStatus.STOP;
                     }
-                    else
-                        break;
-                default:
                     break;
             }
         }
