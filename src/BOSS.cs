@@ -183,7 +183,7 @@ namespace DraroRia
         {
             Game1.Instance.GamePlayer.bAttacked = false;
             bAttacking = false;
-            reAttackTimer += (float) 0.01;
+            reAttackTimer += 0.01f;
             bAttackDone = false;
             sender.Time = 0;
         }
@@ -283,14 +283,14 @@ namespace DraroRia
             transform.Translation = pos;
             ENY_loadedModel_.Transform = transform;
 
-            float distanceff = 1000f;
+            float distanceToTarget = 1000f;
             Vector3 bossPos = ENY_loadedModel_.Transform.Translation;
             Vector3 targetPos = correctList[ENY_TargetPointIndex];
-            Vector3.Distance(ref bossPos, ref targetPos, out distanceff);
+            Vector3.Distance(ref bossPos, ref targetPos, out distanceToTarget);
 
             // The boss counts as arrived within 0.8 units; a smaller radius could be stepped over
             // at 1/13 unit per frame.
-            if (distanceff < 0.8f)
+            if (distanceToTarget < 0.8f)
             {
                 ENY_onWayPoint = false;
             }
@@ -338,7 +338,7 @@ namespace DraroRia
             {
                 if (!bAttacking)
                 {
-                    attackTimer = (float)0;
+                    attackTimer = 0f;
                     newENY_curAnimationInstance_ = 2;
                     ENY_escape(gameTime);
                     // Reaching a waypoint clears ENY_onWayPoint in ENY_escape, so each arrival
@@ -355,7 +355,7 @@ namespace DraroRia
 
                         // A nonzero start lets the timer below count; at zero it would be reset
                         // each frame of patrol.
-                        attackTimer = (float)0.1;
+                        attackTimer = 0.1f;
                     }
                 }
                 else
@@ -376,7 +376,7 @@ namespace DraroRia
                 {
                     Game1.Instance.GamePlayer.bAttacked = false;
                     bAttacking = false;
-                    reAttackTimer = (float) 0.01;
+                    reAttackTimer = 0.01f;
                     bAttackDone = false;
 
                     // Between 3000 and 6000 ms the timer keeps its value until cleared.
@@ -641,7 +641,7 @@ namespace DraroRia
                     bBomb = false;
                     // A small positive value keeps the bomb from relaunching, since relaunch needs
                     // exactly 5000 and an attack sets 5000 again.
-                    speedBomb = (float) 0.001;
+                    speedBomb = 0.001f;
                     GlobalVariables.BoomPos = Game1.Instance.bombModel.Transform.Translation;
                     GlobalVariables.bBoomOn = true;
                     GlobalVariables.BoomTimer = 0f;

@@ -69,11 +69,11 @@ namespace DraroRia
              string filename5 = "car05";
             
             this.CarIndex = i;
-            int mod = 0;
+            int variant = 0;
             this.rand = new System.Random();
             // Model variants are handed out round-robin across cars: the shared counter runs 0..4
             // and wraps to 0, bumping the creation turn on each wrap.
-            mod = GlobalVariables.currentCARindex;
+            variant = GlobalVariables.currentCARindex;
             GlobalVariables.currentCARindex++;
             if(GlobalVariables.currentCARindex>4)
             {
@@ -82,7 +82,7 @@ namespace DraroRia
             }
 
             bStoppedByPlayer = false;
-            switch (mod)
+            switch (variant)
             {
                 case 0:
                     CAR_loadedModel_ = new ModelDraw(Game1.Instance.gameContent.Load<Model>(filename1), Path.GetFileName(filename1));
@@ -104,7 +104,7 @@ namespace DraroRia
                     break;
             }
             // Horn pitch falls with the variant: variant 0 gives 1, variant 4 gives 1/5 = 0.2.
-            carPitch = 1f/(mod+1)/1;
+            carPitch = 1f/(variant+1);
             CAR_loadedModel_.Attach(Game1.Instance);
             CAR_blender_ = new AnimationBlender(CAR_loadedModel_.Model, CAR_loadedModel_.Name);
             CAR_loadedModel_.CurrentAnimation = CAR_blender_;

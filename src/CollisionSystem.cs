@@ -48,16 +48,16 @@ namespace DraroRia
                 Vector3[] allNormals = (Vector3[])ModelData["Normals"];
 
 
-                bool bTrue = false;
+                bool bFloorFound = false;
                 
                 float distanceC = 0;
                 Vector3 v4 = Vector3.Zero;
                 int count = 0;
 
-                Vector3 vv = new Vector3(0, 0.8f, 0);
+                Vector3 rayLift = new Vector3(0, 0.8f, 0);
                 // Raises the test point 0.8 units so the wall ray passes above floor-level
                 // geometry; pMatrix is a copy, so the caller's matrix is unchanged.
-                pMatrix.Translation += vv;
+                pMatrix.Translation += rayLift;
                 // Enumerate each triangle in the model
                 for (int i = 0; i < allVertices.Length; i += 3)
                 {
@@ -74,7 +74,7 @@ namespace DraroRia
                             //
                             // The amount that the position is moved is based upon the
                             // distance we travelled along the triangle normal.
-                            distanceC = (float)Math.Abs(distanceC);
+                            distanceC = Math.Abs(distanceC);
                             // Pushes back along the wall normal by 2*ray minus that distance; for
                             // example a distance of 0.4 gives a push of 1.4 - 0.4 = 1.0 normal
                             // lengths. The normal's Z goes into result.Y because result is a
@@ -84,7 +84,7 @@ namespace DraroRia
                         }
                         else
                         {
-                            bTrue = true;
+                            bFloorFound = true;
                             break;
                         }
 
@@ -94,7 +94,7 @@ namespace DraroRia
                     count++;
                 }
 
-                if (!bTrue)
+                if (!bFloorFound)
                 {
                     // Nothing under the position was found, so the vertical slope is reset; a hit
                     // sets it inside Coll_Test instead.
@@ -159,11 +159,11 @@ namespace DraroRia
             }
             else
             {
-                Vector3 Directtion = pMatrix.Forward;
-                Directtion.Normalize();
+                Vector3 direction = pMatrix.Forward;
+                direction.Normalize();
                 // Skips walls whose normal points with the facing direction, so only walls the
                 // character is turned toward push back.
-                if (Vector3.Dot(Directtion, inputNv) > 0.2f)
+                if (Vector3.Dot(direction, inputNv) > 0.2f)
                 {
 
                     return false;

@@ -57,8 +57,8 @@ namespace DraroRia
         public GameMap(GraphicsDeviceManager graphics, ContentManager Content)
         {
             // Alpha is 254 rather than 255; all map and HUD sprites are tinted with this colour.
-            white.R = white.G = white.B = (byte)255;
-            white.A = (byte)254;
+            white.R = white.G = white.B = 255;
+            white.A = 254;
 
             rectBig = CreateRect(graphics.GraphicsDevice , 50 , Color.Black);
             rectLittle = CreateRect(graphics.GraphicsDevice, 50, Color.White);
@@ -583,15 +583,14 @@ namespace DraroRia
                 // panel is only a quarter of the screen wide.
                 string temp = divideLines(Game1.Instance.mission.MissionString, 16);
                 Vector2 FontPos = new Vector2(mapMissionHUD.X * 1.4f, mapMissionHUD.Y * 5);
-                float FontOrigin = 0f;
-                Vector2 test2 = new Vector2(0, 0);
-                float test3 = 0.8f;
-                Vector2 test4 = new Vector2(test3, test3);
+                float textRotation = 0f;
+                Vector2 textOrigin = new Vector2(0, 0);
+                Vector2 textScale = new Vector2(0.8f, 0.8f);
                 SpriteEffects spriteEffect = new SpriteEffects();
 
                 spritebatch.Draw(map_mission, mapMissionHUD, this.white);
-                spritebatch.DrawString(font, "ACTIVE MISSION", FontPos, Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, temp, new Vector2(mapMissionHUD.X * 1.4f , mapMissionHUD.Y * 16), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "ACTIVE MISSION", FontPos, Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, temp, new Vector2(mapMissionHUD.X * 1.4f , mapMissionHUD.Y * 16), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
             
 
                 font.LineSpacing = spacing;
@@ -672,9 +671,9 @@ namespace DraroRia
         {
             float Scale = 0.75f;
             float temp = 0;
-            float FontOrigin = 0f;
-            Vector2 test2 = new Vector2(0, 0);
-            Vector2 test4 = new Vector2(Scale, Scale);
+            float textRotation = 0f;
+            Vector2 textOrigin = new Vector2(0, 0);
+            Vector2 textScale = new Vector2(Scale, Scale);
             SpriteEffects spriteEffect = new SpriteEffects();
 
             
@@ -686,8 +685,8 @@ namespace DraroRia
             shopHUD.Y = (int)((mapHUD.Height / 28) * 1.8f);
 
 
-            spritebatch.DrawString(font, "Current Level : " + Game1.Instance.mission.level, new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-            spritebatch.DrawString(font, "Current Level : " + Game1.Instance.mission.level , new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+            spritebatch.DrawString(font, "Current Level : " + Game1.Instance.mission.level, new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+            spritebatch.DrawString(font, "Current Level : " + Game1.Instance.mission.level , new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
 
 
@@ -702,61 +701,61 @@ namespace DraroRia
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 1.1f);
                 spritebatch.Draw(shop, shopHUD, this.white);
 
-                spritebatch.DrawString(font, "Fast Food", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "Fast Food", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Fast Food", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Fast Food", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 2.1f);
                 spritebatch.Draw(bread, shopHUD, this.white);
 
-                spritebatch.DrawString(font, "Bread Shop", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "Bread Shop", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Bread Shop", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Bread Shop", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 3.1f);
                 spritebatch.Draw(dress, shopHUD, this.white);
 
-                spritebatch.DrawString(font, "Dress Shop", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "Dress Shop", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Dress Shop", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Dress Shop", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 4.1f);
                 spritebatch.Draw(book, shopHUD, this.white);
 
-                spritebatch.DrawString(font, "Book Shop", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "Book Shop", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Book Shop", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Book Shop", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 5.1f);
                 spritebatch.Draw(jewel, shopHUD, this.white);
 
-                spritebatch.DrawString(font, "Jewelry", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "Jewelry", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Jewelry", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Jewelry", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
 
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 6.1f);
                 spritebatch.Draw(slotmach, shopHUD, this.white);
 
-                spritebatch.DrawString(font, "Mini Game", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "Mini Game", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Mini Game", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Mini Game", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
             }
             else
             {
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 5.1f);
                 spritebatch.Draw(target, shopHUD, this.white);
 
-                spritebatch.DrawString(font, "Target", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "Target", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Target", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "Target", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
 
                 shopHUD.Y = (int)((mapHUD.Height / 14) * 6.1f);
                 spritebatch.Draw(finish, shopHUD, this.white);
  
-                spritebatch.DrawString(font, "End Mission", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-                spritebatch.DrawString(font, "End Mission", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+                spritebatch.DrawString(font, "End Mission", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+                spritebatch.DrawString(font, "End Mission", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
             }
 
             shopHUD.Y = (int)((mapHUD.Height / 14) * 7.1f);
             spritebatch.Draw(player, shopHUD, this.white);
 
-            spritebatch.DrawString(font, "Player", new Vector2(temp, shopHUD.Y), Color.Black, FontOrigin, test2, test4, spriteEffect, 1f);
-            spritebatch.DrawString(font, "Player", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, FontOrigin, test2, test4, spriteEffect, 1f);
+            spritebatch.DrawString(font, "Player", new Vector2(temp, shopHUD.Y), Color.Black, textRotation, textOrigin, textScale, spriteEffect, 1f);
+            spritebatch.DrawString(font, "Player", new Vector2(temp + 1, shopHUD.Y + 1), Color.White, textRotation, textOrigin, textScale, spriteEffect, 1f);
 
         }
 

@@ -30,13 +30,13 @@ namespace DraroRia
             DestVector.Normalize();
             DestVectorsRight.Normalize();
 
-            float num5 = Vector3.Dot(FromVector, DestVector);
-            float num3 = Vector3.Dot(FromVector, DestVectorsRight);
+            float dotDest = Vector3.Dot(FromVector, DestVector);
+            float dotRight = Vector3.Dot(FromVector, DestVectorsRight);
             // Rounding can push the dot product of unit vectors slightly past 1, and Acos would
             // return NaN without the clamp.
-            num5 = MathHelper.Clamp(num5, -1.0f, 1.0f);
-            double result = Math.Acos((double)num5);
-            if (num3 < 0.0f)
+            dotDest = MathHelper.Clamp(dotDest, -1.0f, 1.0f);
+            double result = Math.Acos(dotDest);
+            if (dotRight < 0.0f)
             {
                 result *= -1;
             }

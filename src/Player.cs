@@ -110,12 +110,12 @@ namespace DraroRia
                         {
                             if (!Game1.Instance.newNpcList[i].bHit)
                             {
-                                Vector3 range1 = (Game1.Instance.GamePlayer.loadedModel_.Transform).Translation;
-                                Vector3 range2 = (Game1.Instance.newNpcList[i].NPC_loadedModel_.Transform).Translation;
-                                range1.Y = range2.Y;
-                                float tmp = 100.0f;
-                                Vector3.Distance(ref range2, ref range1, out tmp);
-                                if (tmp < 1.1f)
+                                Vector3 playerPos = Game1.Instance.GamePlayer.loadedModel_.Transform.Translation;
+                                Vector3 npcPos = Game1.Instance.newNpcList[i].NPC_loadedModel_.Transform.Translation;
+                                playerPos.Y = npcPos.Y;
+                                float distance = 100.0f;
+                                Vector3.Distance(ref npcPos, ref playerPos, out distance);
+                                if (distance < 1.1f)
                                 {
                                     Game1.Instance.newNpcList[i].bHit = true;
                                     GameSound.soundPlayerhitInstance.Play();
@@ -276,10 +276,10 @@ namespace DraroRia
                     // raises to 1.0 while running.
                     PlayerSpeed = range1 * timeDelta * 0.065f;
                     vLeftThumb.Normalize();
-                    pitchCam = (float)Math.Atan2((double)Game1.Instance.view.Right.X, (double)Game1.Instance.view.Right.Z);
+                    pitchCam = (float)Math.Atan2(Game1.Instance.view.Right.X, Game1.Instance.view.Right.Z);
                     // The stick angle minus the camera yaw gives a heading relative to the camera,
                     // so pushing up always moves away from the camera.
-                    pitch = (float)Math.Atan2((double)-(double)vLeftThumb.Y, (double)-(double)vLeftThumb.X);
+                    pitch = (float)Math.Atan2(-vLeftThumb.Y, -vLeftThumb.X);
 
                     new_curAnimationInstance_ = 2; //walk
 
@@ -581,8 +581,8 @@ namespace DraroRia
             {
                 PlayerSpeed = range1 * time * 0.065f;
                 vLeftThumb.Normalize();
-                pitchCam = (float)Math.Atan2((double)Game1.Instance.view.Right.X, (double)Game1.Instance.view.Right.Z);
-                pitch = (float)Math.Atan2((double)-(double)vLeftThumb.Y, (double)-(double)vLeftThumb.X);
+                pitchCam = (float)Math.Atan2(Game1.Instance.view.Right.X, Game1.Instance.view.Right.Z);
+                pitch = (float)Math.Atan2(-vLeftThumb.Y, -vLeftThumb.X);
 
                 PlayerRotation = pitch - pitchCam;
                 old_PlayerRotation = PlayerRotation;
@@ -881,10 +881,10 @@ namespace DraroRia
         {
             // The target is moved to the player's height so the facing only turns around the
             // vertical axis.
-            Vector3 range1 = Game1.Instance.newEnyList[index].ENY_loadedModel_.Transform.Translation;
-            range1.Y = (this.loadedModel_.Transform).Translation.Y;
+            Vector3 enyPos = Game1.Instance.newEnyList[index].ENY_loadedModel_.Transform.Translation;
+            enyPos.Y = this.loadedModel_.Transform.Translation.Y;
 
-            Matrix worldMatrix = this.GetNewFaceVector(range1);
+            Matrix worldMatrix = this.GetNewFaceVector(enyPos);
 
             float angle = GameUtils.GetSignedAngleBetween2DVectors(
                 this.loadedModel_.Transform.Forward,

@@ -22,7 +22,7 @@ namespace DraroRia
 
         private float TwisterSpeed=0;
         private float TwisterRotation=0;
-        private float alpahC=0;
+        private float alpha=0;
         public bool bVisible = false;
         public Model loadedModel_;
         public Matrix newMatrix = Matrix.Identity;
@@ -51,7 +51,7 @@ namespace DraroRia
                 shotTime += gameTime.ElapsedGameTime.Milliseconds;
                 // The fade-in is counted in frames, not time. At 0.01 per frame it takes about 100
                 // frames to reach full opacity, and the shot has usually ended before that.
-                if (alpahC < 1.0f) { alpahC += 0.01f; }
+                if (alpha < 1.0f) { alpha += 0.01f; }
                 TwisterSpeed += 0.046f;
                 TwisterRotation += 0.5f;
             }
@@ -62,7 +62,7 @@ namespace DraroRia
                 TwisterSpeed = 0;
                 TwisterRotation = 0;
                 bVisible = false;
-                alpahC = 0;
+                alpha = 0;
             }
 
             // Identity is kept while hidden, so draw never reads a stale transform.
@@ -103,9 +103,9 @@ namespace DraroRia
                 // The alpha rises with the speed until the speed reaches 1. From then on bScaled
                 // stays set and alpha = 2 - 0.9 * speed. For example, speed 1.0 gives 1.1, speed
                 // 2.0 gives 0.2, and alpha reaches 0 near speed 2.22.
-                if (bScaled == false&& TwisterSpeed<1.0f) { alpahC = TwisterSpeed; }
+                if (bScaled == false&& TwisterSpeed<1.0f) { alpha = TwisterSpeed; }
                 if (TwisterSpeed >= 1.0f) { bScaled = true; }
-                if (bScaled == true) {alpahC = (2.0f) - TwisterSpeed * 0.9f;}
+                if (bScaled == true) {alpha = (2.0f) - TwisterSpeed * 0.9f;}
 
                 TwisterSpeed += 0.036f - (Game1.Instance.mission.level / 100);
                 TwisterRotation += 0.5f;
@@ -180,7 +180,7 @@ namespace DraroRia
                         effect.DiffuseColor = new Vector3(.6f, .6f, .6f);
                         effect.AmbientLightColor = new Vector3(0, 0, 0);
                         effect.PreferPerPixelLighting = true;
-                        effect.Alpha = alpahC;
+                        effect.Alpha = alpha;
                     }
 
 
