@@ -113,21 +113,21 @@ namespace DraroRia
             // container ten times.
             for (int i = 0; i < 10; i++)
             {
-                int test = 0;
+                int iExistence = 0;
                 // Slot i uses file number i + 1: i = 0 gives savegame01.sav and i = 8 gives
                 // savegame09.sav, while i = 9 takes the other branch and gives savegame10.sav
                 // without the zero.
                 if (i < 9)
                 {
-                    test = Game1.Instance.saveGame.CheckFileExistence("savegame0" + (i + 1) + ".sav");
+                    iExistence = Game1.Instance.saveGame.CheckFileExistence("savegame0" + (i + 1) + ".sav");
                 }
                 else
                 {
-                    test = Game1.Instance.saveGame.CheckFileExistence("savegame" + (i + 1) + ".sav");
+                    iExistence = Game1.Instance.saveGame.CheckFileExistence("savegame" + (i + 1) + ".sav");
                 }
                 // A result of -1 means no connected device was available mid-scan; every slot is
                 // then shown empty, even those already found filled, and the scan stops.
-                if (test == -1)
+                if (iExistence == -1)
                 {
                     LoadGame01.Text = "empty slot";
                     LoadGame02.Text = "empty slot";
@@ -146,7 +146,7 @@ namespace DraroRia
                 switch (i)
                 {
                     case 0:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame01.Text = "savegame01";
                         }
@@ -156,7 +156,7 @@ namespace DraroRia
                         }
                         break;
                     case 1:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame02.Text = "savegame02";
                         }
@@ -166,7 +166,7 @@ namespace DraroRia
                         }
                         break;
                     case 2:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame03.Text = "savegame03";
                         }
@@ -176,7 +176,7 @@ namespace DraroRia
                         }
                         break;
                     case 3:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame04.Text = "savegame04";
                         }
@@ -186,7 +186,7 @@ namespace DraroRia
                         }
                         break;
                     case 4:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame05.Text = "savegame05";
                         }
@@ -196,7 +196,7 @@ namespace DraroRia
                         }
                         break;
                     case 5:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame06.Text = "savegame06";
                         }
@@ -206,7 +206,7 @@ namespace DraroRia
                         }
                         break;
                     case 6:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame07.Text = "savegame07";
                         }
@@ -216,7 +216,7 @@ namespace DraroRia
                         }
                         break;
                     case 7:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame08.Text = "savegame08";
                         }
@@ -226,7 +226,7 @@ namespace DraroRia
                         }
                         break;
                     case 8:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame09.Text = "savegame09";
                         }
@@ -236,7 +236,7 @@ namespace DraroRia
                         }
                         break;
                     case 9:
-                        if (test == 1)
+                        if (iExistence == 1)
                         {
                             LoadGame10.Text = "savegame10";
                         }
